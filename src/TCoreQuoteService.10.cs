@@ -1,26 +1,13 @@
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Interfaces.Managers;
-using Puzzle.Predefine.Data;
 using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Basic;
-using Puzzle.Predefine.Domains.Managers.Trade;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Interfaces.Domains;
 using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
-using Puzzle.Predefine.Lang;
-using Puzzle.Predefine.Lang.Constant;
-using Puzzle.Predefine.Lang.Enums;
-using Puzzle.Predefine.Lang.Enums.Managers;
 using Puzzle.Predefine.Utilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using TCoreEnum = TCore.TCoreObjModel.Enum;
-using TCoreModel = TCore.TCoreObjModel.Model;
-using TCoreMsgModel = TCore.TCoreMsgModel.Model;
 using TCQuoteWrapperAPILib;
-using v5CoreCommon;
 
 namespace TCoreQuoteService
 {

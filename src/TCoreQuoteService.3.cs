@@ -17,6 +17,51 @@ namespace TCoreQuoteService
     public partial class TCoreQuoteService : Puzzle.Predefine.Interfaces.Services.Quote.ISymbolInfoService, Puzzle.Predefine.Interfaces.Services.Quote.IQuoteService
     {
         /// <summary>
+        /// 即時資料處理: the quote store's task. User-defined data raises OnUserDefineData, and a
+        /// snapshot quote or Greeks with its date raises OnSnapshotQuoteData or
+        /// OnSnapshotGreeksData.
+        /// </summary>
+        private void ProcessTask(string key, object value, Dictionary<string, object> cache, Dictionary<string, object> shareCache)
+        {
+            try
+            {
+                UserDefineData uData = value as UserDefineData;
+                if (uData != null)
+                {
+                    if (this.OnUserDefineData != null)
+                    {
+                        this.OnUserDefineData(key, uData);
+                    }
+                    return;
+                }
+
+                Tuple<string, QuoteData> sqData = value as Tuple<string, QuoteData>;
+                if (sqData != null)
+                {
+                    if (this.OnSnapshotQuoteData != null)
+                    {
+                        this.OnSnapshotQuoteData(key, sqData.Item1, sqData.Item2);
+                    }
+                    return;
+                }
+
+                Tuple<string, GreeksData> sgData = value as Tuple<string, GreeksData>;
+                if (sgData != null)
+                {
+                    if (this.OnSnapshotGreeksData != null)
+                    {
+                        this.OnSnapshotGreeksData(key, sgData.Item1, sgData.Item2);
+                    }
+                    return;
+                }
+            }
+            catch (Exception ex)
+            {
+                _logManager.Error(ex.Message + Environment.NewLine + ex.StackTrace);
+            }
+        }
+
+        /// <summary>
         /// 歷史資料處理 跟 ProcessTask 一樣只存最上層
         /// </summary>
         private void OnQuoteHistoryStoreTask(string key, object value, Dictionary<string, object> cache, Dictionary<string, object> shareCache)

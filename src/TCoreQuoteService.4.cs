@@ -1,19 +1,12 @@
 using System;
 using System.Threading;
-using Puzzle.Communication.Infrastructure.Services.Contracts;
-using Puzzle.Infrastructure.Services;
-using Puzzle.Communication.Infrastructure.Services.Clients;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Envents;
-using Prism.Events;
-using Puzzle.Configuration.Services;
 using TCoreAPI;
 using TCQuoteWrapperAPILib;
 using System.Timers;
 using Timer = System.Timers.Timer;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Infrastructure.Domains;
 using Newtonsoft.Json.Linq;
 
 namespace TCoreQuoteService

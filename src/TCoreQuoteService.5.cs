@@ -2,25 +2,15 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Puzzle.Interfaces.Infrastructure;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Enums.Common.Constants;
-using Puzzle.Predefine.Enums.Infrastructure.Log;
-using Puzzle.Predefine.Enums.Infrastructure.MassiveEvent;
 using Puzzle.Predefine.Enums.Service.Quote;
-using Puzzle.Predefine.Events.Infrastructure.MassiveEvent;
-using Puzzle.Predefine.Enums.Service.Symboblic;
-using Puzzle.Predefine.Events.Service.Quote;
-using Puzzle.Predefine.Events.Service.Symbolic;
 using Puzzle.Predefine.Interfaces.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
-using Puzzle.Predefine.Domains.Services.Symbolic;
-using Prism.Events;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.IO;
-using TCoreContext;
 
 namespace TCoreQuoteService
 {

@@ -1,31 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Net.Sockets;
 using System.Windows;
 
 using I4Framework;
-using I4Framework.Aggregator.Events;
-using I4Framework.Extension.Collections;
-using I4Framework.Extension.PropertyMetadatas;
-using I4Framework.Extension.Events;
 
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Interfaces.Application;
-using Puzzle.Predefine.Events;
-using Puzzle.Predefine.Events.Application;
-using Puzzle.Predefine.Events.Services.Quote;
-using Puzzle.Predefine.Exceptions;
-using static Puzzle.Predefine.GlobalImportExport;
 
 using TCoreAPI;
 
 using TCQuoteWrapperAPILib;
-using Microsoft.Practices.Prism.PubSubEvents;
-using Puzzle.Predefine.Interfaces.Services.Database;
-using Puzzle.Predefine.Interfaces.Services.I4Analytics;
 
 namespace TCoreQuoteService
 {
@@ -562,6 +550,385 @@ namespace TCoreQuoteService
             #endregion
 
             return qd;
+        }
+
+        /// <summary>
+        /// Greeks are cached per "symbol,greeksType" in _dctGreeksData, the key DequeueSubUnsub
+        /// removes on unsubscribe, and the same GreeksData is updated in place: a new entry with
+        /// every field, a cached one with the names strModified lists.
+        /// </summary>
+        protected GreeksData GetGreeksQuote(OptionGreeks quote, string strModified)
+        {
+            GreeksData gd = null;
+            string key = quote.Symbol + "," + quote.GreeksType;
+
+            bool blnContainsKey = false;
+
+            lock (_dctGreeksData)
+            {
+                blnContainsKey = _dctGreeksData.TryGetValue(key, out gd);
+            }
+
+            if (blnContainsKey)
+            {
+                UpdateGreeksQuote(quote, gd, strModified, false);
+            }
+            else
+            {
+                gd = new GreeksData(quote.Symbol);
+                gd.GreeksType = quote.GreeksType;
+
+                lock (_dctGreeksData)
+                {
+                    _dctGreeksData[key] = gd;
+                }
+
+                UpdateGreeksQuote(quote, gd, "", true);
+            }
+
+            return gd;
+        }
+
+        /// <summary>
+        /// Copies the option quote's price, volume and depth fields, with the display text of each
+        /// price, into the cached QuoteData: every field when bUpdAll is true, otherwise only the
+        /// names that strModified marks with the "T" prefix ("T:Name;"), as in UpdateGreeksQuote.
+        /// </summary>
+        protected void UpdateOptionQuote(TCQuoteWrapperAPILib.QuoteDataOption quote, QuoteData qd, string strModified, bool bUpdAll = false)
+        {
+            List<string> modifiedList = null;
+            if (bUpdAll == true)
+            {
+                modifiedList = new List<string>() {
+                        "Ask", "Ask1", "Ask2", "Ask3", "Ask4", "Ask5", "Ask6", "Ask7", "Ask8", "Ask9", "Bid", "Bid1",
+                        "Bid2", "Bid3", "Bid4", "Bid5", "Bid6", "Bid7", "Bid8", "Bid9", "BestAsk", "BestBid",
+                        "TradingPrice", "OpeningPrice", "HighPrice", "LowPrice", "ClosingPrice", "ReferencePrice",
+                        "YClosedPrice", "UpperLimitPrice", "LowerLimitPrice", "SettlementPrice", "Change", "AskSize",
+                        "AskVolume", "AskVolume1", "AskVolume2", "AskVolume3", "AskVolume4", "AskVolume5",
+                        "AskVolume6", "AskVolume7", "AskVolume8", "AskVolume9", "BidSize", "BidVolume", "BidVolume1",
+                        "BidVolume2", "BidVolume3", "BidVolume4", "BidVolume5", "BidVolume6", "BidVolume7",
+                        "BidVolume8", "BidVolume9", "BestAskVolume", "BestBidVolume", "TradeQuantity", "TradeVolume",
+                        "YTradeVolume", "TotalAskCount", "TotalAskVolume", "TotalBidCount", "TotalBidVolume",
+                        "OpenInterest", "YOpenInterest"
+                    };
+            }
+            else
+            {
+                modifiedList = new List<string>();
+                foreach (string szFieldData in strModified.Split(';'))
+                {
+                    string[] FieldDataInt = szFieldData.Split(':');
+                    if (FieldDataInt[0] == "T")
+                    {
+                        modifiedList.Add(FieldDataInt[1]);
+                    }
+                }
+            }
+
+            for (int j = 0; j < modifiedList.Count; j++)
+            {
+                switch (modifiedList[j])
+                {
+                    case "Ask":
+                        qd.Ask = quote.Ask;
+                        qd.AskString = TCoreConvertToDisplay(quote.Symbol, qd.Ask);
+                        break;
+
+                    case "Ask1":
+                        qd.Ask1 = quote.Ask1;
+                        qd.Ask1String = TCoreConvertToDisplay(quote.Symbol, qd.Ask1);
+                        break;
+
+                    case "Ask2":
+                        qd.Ask2 = quote.Ask2;
+                        qd.Ask2String = TCoreConvertToDisplay(quote.Symbol, qd.Ask2);
+                        break;
+
+                    case "Ask3":
+                        qd.Ask3 = quote.Ask3;
+                        qd.Ask3String = TCoreConvertToDisplay(quote.Symbol, qd.Ask3);
+                        break;
+
+                    case "Ask4":
+                        qd.Ask4 = quote.Ask4;
+                        qd.Ask4String = TCoreConvertToDisplay(quote.Symbol, qd.Ask4);
+                        break;
+
+                    case "Ask5":
+                        qd.Ask5 = quote.Ask5;
+                        qd.Ask5String = TCoreConvertToDisplay(quote.Symbol, qd.Ask5);
+                        break;
+
+                    case "Ask6":
+                        qd.Ask6 = quote.Ask6;
+                        qd.Ask6String = TCoreConvertToDisplay(quote.Symbol, qd.Ask6);
+                        break;
+
+                    case "Ask7":
+                        qd.Ask7 = quote.Ask7;
+                        qd.Ask7String = TCoreConvertToDisplay(quote.Symbol, qd.Ask7);
+                        break;
+
+                    case "Ask8":
+                        qd.Ask8 = quote.Ask8;
+                        qd.Ask8String = TCoreConvertToDisplay(quote.Symbol, qd.Ask8);
+                        break;
+
+                    case "Ask9":
+                        qd.Ask9 = quote.Ask9;
+                        qd.Ask9String = TCoreConvertToDisplay(quote.Symbol, qd.Ask9);
+                        break;
+
+                    case "Bid":
+                        qd.Bid = quote.Bid;
+                        qd.BidString = TCoreConvertToDisplay(quote.Symbol, qd.Bid);
+                        break;
+
+                    case "Bid1":
+                        qd.Bid1 = quote.Bid1;
+                        qd.Bid1String = TCoreConvertToDisplay(quote.Symbol, qd.Bid1);
+                        break;
+
+                    case "Bid2":
+                        qd.Bid2 = quote.Bid2;
+                        qd.Bid2String = TCoreConvertToDisplay(quote.Symbol, qd.Bid2);
+                        break;
+
+                    case "Bid3":
+                        qd.Bid3 = quote.Bid3;
+                        qd.Bid3String = TCoreConvertToDisplay(quote.Symbol, qd.Bid3);
+                        break;
+
+                    case "Bid4":
+                        qd.Bid4 = quote.Bid4;
+                        qd.Bid4String = TCoreConvertToDisplay(quote.Symbol, qd.Bid4);
+                        break;
+
+                    case "Bid5":
+                        qd.Bid5 = quote.Bid5;
+                        qd.Bid5String = TCoreConvertToDisplay(quote.Symbol, qd.Bid5);
+                        break;
+
+                    case "Bid6":
+                        qd.Bid6 = quote.Bid6;
+                        qd.Bid6String = TCoreConvertToDisplay(quote.Symbol, qd.Bid6);
+                        break;
+
+                    case "Bid7":
+                        qd.Bid7 = quote.Bid7;
+                        qd.Bid7String = TCoreConvertToDisplay(quote.Symbol, qd.Bid7);
+                        break;
+
+                    case "Bid8":
+                        qd.Bid8 = quote.Bid8;
+                        qd.Bid8String = TCoreConvertToDisplay(quote.Symbol, qd.Bid8);
+                        break;
+
+                    case "Bid9":
+                        qd.Bid9 = quote.Bid9;
+                        qd.Bid9String = TCoreConvertToDisplay(quote.Symbol, qd.Bid9);
+                        break;
+
+                    case "BestAsk":
+                        qd.BestAsk = quote.BestAsk;
+                        qd.BestAskString = TCoreConvertToDisplay(quote.Symbol, qd.BestAsk);
+                        break;
+
+                    case "BestBid":
+                        qd.BestBid = quote.BestBid;
+                        qd.BestBidString = TCoreConvertToDisplay(quote.Symbol, qd.BestBid);
+                        break;
+
+                    case "TradingPrice":
+                        qd.TradingPrice = quote.TradingPrice;
+                        qd.TradingPriceString = TCoreConvertToDisplay(quote.Symbol, qd.TradingPrice);
+                        break;
+
+                    case "OpeningPrice":
+                        qd.OpeningPrice = quote.OpeningPrice;
+                        qd.OpeningPriceString = TCoreConvertToDisplay(quote.Symbol, qd.OpeningPrice);
+                        break;
+
+                    case "HighPrice":
+                        qd.HighPrice = quote.HighPrice;
+                        qd.HighPriceString = TCoreConvertToDisplay(quote.Symbol, qd.HighPrice);
+                        break;
+
+                    case "LowPrice":
+                        qd.LowPrice = quote.LowPrice;
+                        qd.LowPriceString = TCoreConvertToDisplay(quote.Symbol, qd.LowPrice);
+                        break;
+
+                    case "ClosingPrice":
+                        qd.ClosingPrice = quote.ClosingPrice;
+                        qd.ClosingPriceString = TCoreConvertToDisplay(quote.Symbol, qd.ClosingPrice);
+                        break;
+
+                    case "ReferencePrice":
+                        qd.ReferencePrice = quote.ReferencePrice;
+                        qd.ReferencePriceString = TCoreConvertToDisplay(quote.Symbol, qd.ReferencePrice);
+                        break;
+
+                    case "YClosedPrice":
+                        qd.YClosedPrice = quote.YClosedPrice;
+                        qd.YClosedPriceString = TCoreConvertToDisplay(quote.Symbol, qd.YClosedPrice);
+                        break;
+
+                    case "UpperLimitPrice":
+                        qd.UpperLimitPrice = quote.UpperLimitPrice;
+                        qd.UpperLimitPriceString = TCoreConvertToDisplay(quote.Symbol, qd.UpperLimitPrice);
+                        break;
+
+                    case "LowerLimitPrice":
+                        qd.LowerLimitPrice = quote.LowerLimitPrice;
+                        qd.LowerLimitPriceString = TCoreConvertToDisplay(quote.Symbol, qd.LowerLimitPrice);
+                        break;
+
+                    case "SettlementPrice":
+                        qd.SettlementPrice = quote.SettlementPrice;
+                        qd.SettlementPriceString = TCoreConvertToDisplay(quote.Symbol, qd.SettlementPrice);
+                        break;
+
+                    case "Change":
+                        qd.Change = quote.Change;
+                        qd.ChangeString = TCoreConvertToDisplay(quote.Symbol, qd.Change);
+                        break;
+
+                    case "AskSize":
+                        qd.AskSize = quote.AskSize;
+                        break;
+
+                    case "AskVolume":
+                        qd.AskVolume = quote.AskVolume;
+                        break;
+
+                    case "AskVolume1":
+                        qd.AskVolume1 = quote.AskVolume1;
+                        break;
+
+                    case "AskVolume2":
+                        qd.AskVolume2 = quote.AskVolume2;
+                        break;
+
+                    case "AskVolume3":
+                        qd.AskVolume3 = quote.AskVolume3;
+                        break;
+
+                    case "AskVolume4":
+                        qd.AskVolume4 = quote.AskVolume4;
+                        break;
+
+                    case "AskVolume5":
+                        qd.AskVolume5 = quote.AskVolume5;
+                        break;
+
+                    case "AskVolume6":
+                        qd.AskVolume6 = quote.AskVolume6;
+                        break;
+
+                    case "AskVolume7":
+                        qd.AskVolume7 = quote.AskVolume7;
+                        break;
+
+                    case "AskVolume8":
+                        qd.AskVolume8 = quote.AskVolume8;
+                        break;
+
+                    case "AskVolume9":
+                        qd.AskVolume9 = quote.AskVolume9;
+                        break;
+
+                    case "BidSize":
+                        qd.BidSize = quote.BidSize;
+                        break;
+
+                    case "BidVolume":
+                        qd.BidVolume = quote.BidVolume;
+                        break;
+
+                    case "BidVolume1":
+                        qd.BidVolume1 = quote.BidVolume1;
+                        break;
+
+                    case "BidVolume2":
+                        qd.BidVolume2 = quote.BidVolume2;
+                        break;
+
+                    case "BidVolume3":
+                        qd.BidVolume3 = quote.BidVolume3;
+                        break;
+
+                    case "BidVolume4":
+                        qd.BidVolume4 = quote.BidVolume4;
+                        break;
+
+                    case "BidVolume5":
+                        qd.BidVolume5 = quote.BidVolume5;
+                        break;
+
+                    case "BidVolume6":
+                        qd.BidVolume6 = quote.BidVolume6;
+                        break;
+
+                    case "BidVolume7":
+                        qd.BidVolume7 = quote.BidVolume7;
+                        break;
+
+                    case "BidVolume8":
+                        qd.BidVolume8 = quote.BidVolume8;
+                        break;
+
+                    case "BidVolume9":
+                        qd.BidVolume9 = quote.BidVolume9;
+                        break;
+
+                    case "BestAskVolume":
+                        qd.BestAskVolume = quote.BestAskVolume;
+                        break;
+
+                    case "BestBidVolume":
+                        qd.BestBidVolume = quote.BestBidVolume;
+                        break;
+
+                    case "TradeQuantity":
+                        qd.TradeQuantity = quote.TradeQuantity;
+                        break;
+
+                    case "TradeVolume":
+                        qd.TradeVolume = quote.TradeVolume;
+                        qd.TradeVolumeString = qd.TradeVolume == long.MinValue ? "" : Convert.ToString(qd.TradeVolume);
+                        break;
+
+                    case "YTradeVolume":
+                        qd.YTradeVolume = quote.YTradeVolume;
+                        qd.YTradeVolumeString = qd.YTradeVolume == long.MinValue ? "" : Convert.ToString(qd.YTradeVolume);
+                        break;
+
+                    case "TotalAskCount":
+                        qd.TotalAskCount = quote.TotalAskCount;
+                        break;
+
+                    case "TotalAskVolume":
+                        qd.TotalAskVolume = quote.TotalAskVolume;
+                        break;
+
+                    case "TotalBidCount":
+                        qd.TotalBidCount = quote.TotalBidCount;
+                        break;
+
+                    case "TotalBidVolume":
+                        qd.TotalBidVolume = quote.TotalBidVolume;
+                        break;
+
+                    case "OpenInterest":
+                        qd.OpenInterest = quote.OpenInterest;
+                        break;
+
+                    case "YOpenInterest":
+                        qd.YOpenInterest = quote.YOpenInterest;
+                        break;
+                }
+            }
         }
         #endregion
     }

@@ -1,11 +1,7 @@
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Enumerates;
 using Puzzle.Interfaces.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
-using Puzzle.Predefine.ViewModels;
-using Puzzle.QuoteMessage.Events;
-using Puzzle.QuoteMessage.Topics;
 using System;
 using System.Collections.Generic;
 using TCQuoteWrapperAPILib;

@@ -16,7 +16,6 @@ using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Interfaces;
 using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
-using Puzzle.Predefine.Services;
 using Puzzle.Interfaces.Infrastructure;
 using Newtonsoft.Json;
 using TCQuoteWrapperAPILib;
@@ -97,7 +96,7 @@ namespace TCoreQuoteService
 
         private static readonly Dictionary<string, InstrumentInfo> infoDictionary = new Dictionary<string, InstrumentInfo>();
 
-        private static readonly Dictionary<string, string> adjDictionary;
+        private static readonly Dictionary<string, string> adjDictionary = new Dictionary<string, string>();
 
         private const string OPTION_TYPE_C = "C";
         private const string OPTION_TYPE_P = "P";
@@ -106,7 +105,7 @@ namespace TCoreQuoteService
         private const string SYMBOL_TYPE_F = "F";
         private const string SYMBOL_TYPE_O = "O";
 
-        private static readonly string[] TCoreSymbolSplitCharArray = new[] { ";" };
+        private static readonly string[] TCoreSymbolSplitCharArray = new[] { "." };
         private static readonly string[] TCoreRowsSplitCharArray = new[] { "&@" };
         private static readonly string[] TCoreColumnsSplitCharArray = new[] { "=@" };
 
@@ -120,7 +119,7 @@ namespace TCoreQuoteService
         /// <summary>
         /// 商品代码规则
         /// </summary>
-        private static readonly Regex symbolCodeRegex = new Regex(@"^[A-Z]{1,3}#F");
+        private static readonly Regex symbolCodeRegex = new Regex(@"^TC\.[SFO]\.");
 
         #endregion Const & Static
 
@@ -129,6 +128,36 @@ namespace TCoreQuoteService
         private Action serviceReady;
 
         private bool isSymbolInfoServiceReayd;
+
+        private readonly object serviceReadyEventLock = new object();
+
+        private string _shortID;
+
+        // Option quotes by symbol, and Greeks by "symbol,greeksType", updated in place.
+        private readonly Dictionary<string, QuoteData> _dctQuoteData = new Dictionary<string, QuoteData>();
+        private readonly Dictionary<string, GreeksData> _dctGreeksData = new Dictionary<string, GreeksData>();
+
+        // Display text caches: per symbol and raw value, and per rounded Greeks value.
+        private readonly Dictionary<string, Dictionary<long, string>> _dctConvertToDsp = new Dictionary<string, Dictionary<long, string>>();
+        private readonly Dictionary<string, string> _dctGreeksConvertToDsp = new Dictionary<string, string>();
+
+        // History batches, keyed "symbol,start,end" or "symbol,piecewiseKey,end".
+        private readonly Dictionary<string, TechanicalAnalysis> dict_minK = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_dayK = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_dayIv = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_dayPCRatio = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_minGreeks = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_minIv = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TechanicalAnalysis> dict_minPCRatio = new Dictionary<string, TechanicalAnalysis>();
+        private readonly Dictionary<string, TimeAndSales> dict_SecGreeks = new Dictionary<string, TimeAndSales>();
+        private readonly Dictionary<string, TimeAndSales> dict_SecIv = new Dictionary<string, TimeAndSales>();
+        private readonly Dictionary<string, TimeAndSales> dict_HistoryTickData = new Dictionary<string, TimeAndSales>();
+        private readonly Dictionary<string, TimeAndSales> dict_matchListData = new Dictionary<string, TimeAndSales>();
+        private readonly Dictionary<string, PriceByVolume> dict_priceListData = new Dictionary<string, PriceByVolume>();
+
+        // Snapshots by "product,yyyyMMdd", then by leg symbol.
+        private readonly Dictionary<string, Dictionary<string, QuoteData>> dict_date_symbol_snap_quote = new Dictionary<string, Dictionary<string, QuoteData>>();
+        private readonly Dictionary<string, Dictionary<string, GreeksData>> dict_date_symbol_snap_greeks = new Dictionary<string, Dictionary<string, GreeksData>>();
 
         #endregion
 
@@ -181,6 +210,66 @@ namespace TCoreQuoteService
         #endregion
 
         #region Methods
+
+        /// <summary>
+        /// The host creates the service: it resolves the host services, creates the work sets
+        /// and their stores, hands itself to the static workers, registers the quote API
+        /// handlers and connects.
+        /// </summary>
+        public TCoreQuoteService()
+        {
+            _logManager = ServiceLocator.Current.GetInstance<ICommonLogs>();
+            _gobalSetting = ServiceLocator.Current.GetInstance<IGobalSetting>();
+            _dsFactor = ServiceLocator.Current.GetInstance<IDedicatedEventServiceFactory>();
+
+            _shortID = GetHashCode().ToString("X8");
+            _quoteWorkSetID = "TCoreQuoteWorkSet." + _shortID;
+            _quoteStoreID = "TCoreQuoteStore." + _shortID;
+            _quoteHistoryWorkSetID = "TCoreQuoteHistoryWorkSet." + _shortID;
+            _quoteHistoryStoreID = "TCoreQuoteHistoryStore." + _shortID;
+
+            _quoteStore = _dsFactor.CreateDedicatedEventService(_quoteStoreID, ProcessTask);
+            _quoteWorkSet = _dsFactor.CreateMassiveEventService(_quoteWorkSetID, _quoteStore);
+            _quoteHistoryStore = _dsFactor.CreateDedicatedEventService(_quoteHistoryStoreID, OnQuoteHistoryStoreTask);
+            _quoteHistoryWorkSet = _dsFactor.CreateMassiveEventService(_quoteHistoryWorkSetID, _quoteHistoryStore);
+
+            _coverterLock_ = _coverterLock_ ?? new System.Threading.ReaderWriterLock();
+            _convertDict_ = _convertDict_ ?? new Dictionary<string, decimal>();
+            _QuoteUpdateDicct_ = _QuoteUpdateDicct_ ?? new Dictionary<string, string>();
+            _GreeksUpdateDicct_ = _GreeksUpdateDicct_ ?? new Dictionary<string, string>();
+
+            worker.Param = this;
+            qUptWorker.Param = this;
+
+            _quoteApi = new TCQuoteAPIEx();
+            _quoteApi.OnCommandMsg += QuoteAPI_OnCommandMsg;
+            _quoteApi.OnGeneralServiceUpdate += QuoteAPI_OnGeneralServiceUpdate;
+            _quoteApi.OnQuoteData += QuoteAPI_OnQuoteData;
+            _quoteApi.OnQuoteDataSyn += QuoteAPI_OnQuoteDataSyn;
+            _quoteApi.OnSymbolClassificationsUpdate += QuoteAPI_OnSymbolClassificationsUpdate;
+            _quoteApi.OnSetTopic += QuoteAPI_OnSetTopic;
+            _quoteApi.OnUserAppConfig += QuoteAPI_OnUserAppConfig;
+            _quoteApi.OnSymbolLookupUpdate += QuoteAPI_OnSymbolLookupUpdate;
+            _quoteApi.OnInstrumentInfoUpdate += QuoteAPI_OnInstrumentInfoUpdate;
+            _quoteApi.OnProductCurrencyUpdate += QuoteAPI_OnProductCurrencyUpdate;
+            Connect(_quoteApi);
+        }
+
+        /// <summary>
+        /// The subscription worker's task: it drains SubUnsubQueue for the service it was given.
+        /// </summary>
+        private static void UnSubExpiredSymbol(object param)
+        {
+            DequeueSubUnsub((TCoreQuoteService)param);
+        }
+
+        /// <summary>
+        /// The quote update worker's task: it hands the coalesced updates to the service's host.
+        /// </summary>
+        private static void UpDateQuote(object param)
+        {
+            DoQuoteUpdate((TCoreQuoteService)param);
+        }
 
         /// <summary>
         /// Called when the quote host reports that its classification tree changed. The whole tree
@@ -850,14 +939,14 @@ namespace TCoreQuoteService
         /// 存放TCore 符合交易明細的請求名單
         /// </summary>
         private static ConcurrentQueue<TechanicalAnalysisItem> queueTechanicalAnalysisItem = new ConcurrentQueue<TechanicalAnalysisItem>();
-        //Greek更新分母的小數點  ex: Delta = 1109204 / 10000 = 110.9204
-        private static IGobalSetting _gobalSetting;
-        private static int frac_Delta = 10000;
+        //Greek更新的小數位數，由分母而來 ex: Delta = 1109204 / 10000 = 110.9204，分母10000 => 4位
+        private IGobalSetting _gobalSetting;
+        private static int frac_Delta = 4;
         private static int frac_Gamma = 0;
-        private static int frac_Theta = 1000;
-        private static int frac_Vega = 10000;
-        private static int frac_Rho = 1000;
-        private static int frac_IV = 1000000;
+        private static int frac_Theta = 3;
+        private static int frac_Vega = 4;
+        private static int frac_Rho = 3;
+        private static int frac_IV = 6;
         /// <summary>
         /// 產品別幣別
         /// </summary>

@@ -6,7 +6,6 @@ using TCQuoteWrapperAPILib;
 
 using I4Framework;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Common.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Domains.Services.Quote;
 
