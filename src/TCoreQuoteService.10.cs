@@ -1,12 +1,7 @@
-using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Domains;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
@@ -786,10 +781,36 @@ namespace TCoreQuoteService
             }
         }
         /// <summary>
-        /// Always returns null, whatever the arguments or the cached price-by-volume data.
+        /// Returns the price levels Index1 to Index2 of the cached price-by-volume batch, each with
+        /// its display text and volume, or null when no batch is cached under
+        /// "Symbol,StartTime,EndTime" or reading it fails.
         /// </summary>
         public PriceListData GetPriceListData(string Symbol, int StartTime, int EndTime, int Index1, int Index2)
         {
+            try
+            {
+                lock (dict_priceListData)
+                {
+                    if (dict_priceListData.ContainsKey(Symbol + "," + StartTime.ToString() + "," + EndTime.ToString()))
+                    {
+                        PriceByVolume pv = dict_priceListData[Symbol + "," + StartTime.ToString() + "," + EndTime.ToString()];
+                        PriceListData d1 = new PriceListData(pv.Symbol);
+                        for (int Index = Index1; Index <= Index2; Index++)
+                        {
+                            long price = pv.GetPrice(Index);
+                            d1.Prices.Add(price);
+                            d1.PriceStrings.Add(TCoreConvertToDisplay(pv.Symbol, price));
+                            d1.Volumes.Add(pv.GetVolume(Index));
+                        }
+                        return d1;
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                _logManager.Error(e.Message + System.Environment.NewLine + e.StackTrace
+                 );
+            }
             return null;
         }
     }

@@ -1,17 +1,8 @@
-using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
-using System.Linq;
 using System.Threading;
-using CommonServiceLocator;
-using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Infrastructure;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Interfaces.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
 using I4Framework;
-using TCoreAPI;
 using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService

@@ -1,22 +1,11 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Linq.Expressions;
-using System.Text.RegularExpressions;
 using CommonServiceLocator;
-using Newtonsoft.Json;
-using Newtonsoft.Json.Converters;
 using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Services;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Enum;
-using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using TCoreAPI;
-using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
 {

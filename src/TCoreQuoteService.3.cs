@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
-using Puzzle.Predefine.Interfaces.Infrastructure;
 using TCQuoteWrapperAPILib;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace TCoreQuoteService

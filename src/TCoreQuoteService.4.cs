@@ -1,12 +1,6 @@
 using System;
-using System.Threading;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Domains.Services.Quote;
-using TCoreAPI;
-using TCQuoteWrapperAPILib;
-using System.Timers;
-using Timer = System.Timers.Timer;
-using Puzzle.Interfaces.Infrastructure;
 using Newtonsoft.Json.Linq;
 
 namespace TCoreQuoteService

@@ -1,16 +1,13 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Puzzle.Interfaces.Infrastructure;
 using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Enums.Service.Quote;
-using Puzzle.Predefine.Interfaces.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.IO;
 
 namespace TCoreQuoteService
 {

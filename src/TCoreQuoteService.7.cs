@@ -1,5 +1,4 @@
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Interfaces.Infrastructure;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
 using System;

@@ -1,8 +1,4 @@
 using System;
-using System.Collections.Concurrent;
-using TCQuoteWrapperAPILib;
-using Puzzle.Interfaces.Infrastructure;
-using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Enum;
 using Puzzle.Predefine.Utilities;

@@ -2,8 +2,6 @@ using Puzzle.Predefine.Domains.Services.Quote;
 using Puzzle.Predefine.Enum.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using System;
-using System.Collections.Concurrent;
-using System.Collections.Generic;
 using System.Threading;
 
 namespace TCoreQuoteService

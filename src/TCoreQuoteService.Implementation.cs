@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Concurrent;
 
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using TCQuoteWrapperAPILib;

@@ -1,23 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Windows;
 using System.Xml;
-using System.Linq;
 using System.Threading.Tasks;
-using System.Diagnostics;
 using System.Threading;
 using System.Collections.Concurrent;
 using CommonServiceLocator;
 using Puzzle.Predefine;
-using Puzzle.Predefine.Domains;
-using Puzzle.Predefine.Domains.Services;
 using Puzzle.Predefine.Domains.Services.Quote;
-using Puzzle.Predefine.Interfaces;
 using Puzzle.Predefine.Interfaces.Services;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Interfaces.Infrastructure;
-using Newtonsoft.Json;
 using TCQuoteWrapperAPILib;
 using static TCoreAPI.Util;
 using IDedicatedEventService = Puzzle.Interfaces.Infrastructure.IDedicatedEventService;
@@ -233,7 +225,7 @@ namespace TCoreQuoteService
             _quoteHistoryStore = _dsFactor.CreateDedicatedEventService(_quoteHistoryStoreID, OnQuoteHistoryStoreTask);
             _quoteHistoryWorkSet = _dsFactor.CreateMassiveEventService(_quoteHistoryWorkSetID, _quoteHistoryStore);
 
-            _coverterLock_ = _coverterLock_ ?? new System.Threading.ReaderWriterLock();
+            _coverterLock_ = _coverterLock_ ?? new ReaderWriterLock();
             _convertDict_ = _convertDict_ ?? new Dictionary<string, decimal>();
             _QuoteUpdateDicct_ = _QuoteUpdateDicct_ ?? new Dictionary<string, string>();
             _GreeksUpdateDicct_ = _GreeksUpdateDicct_ ?? new Dictionary<string, string>();

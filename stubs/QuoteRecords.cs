@@ -2,7 +2,6 @@
 // the request parameters, and the quote, Greeks, user-defined, snapshot and history records it
 // hands back. The records read their values from the quote host's data file (QuoteHost.cs).
 using System.Collections.Generic;
-using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace TCQuoteWrapperAPILib

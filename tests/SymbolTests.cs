@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Puzzle.Predefine.Domains.Services.Quote;
 using Xunit;
 using static TCoreQuoteService.Tests.ServiceFixture;
