@@ -20,30 +20,29 @@ namespace TCoreQuoteService.Tests
         }
 
         /// <summary>
-        /// Subscribes with the events attached and returns the first "symbol,start,end,count[,key]"
-        /// they report.
+        /// Subscribes with the event attached and returns the first "symbol,start,end,count" it
+        /// reports.
         /// </summary>
         private static string Announced(Action<Action<string, int, int, int>> add, Action<Action<string, int, int, int>> remove, Action subscribe)
         {
             BlockingCollection<string> events = new BlockingCollection<string>();
             Action<string, int, int, int> handler = (symbol, start, end, count) => events.Add($"{symbol},{start},{end},{count}");
-            add(handler);
-            try
-            {
-                subscribe();
-                return Take(events);
-            }
-            finally
-            {
-                remove(handler);
-            }
+            return Announced(events, () => add(handler), () => remove(handler), subscribe);
         }
 
+        /// <summary>
+        /// The same for the events that also report a piecewise key: "symbol,start,end,count,key".
+        /// </summary>
         private static string Announced(Action<Action<string, int, int, int, string>> add, Action<Action<string, int, int, int, string>> remove, Action subscribe)
         {
             BlockingCollection<string> events = new BlockingCollection<string>();
             Action<string, int, int, int, string> handler = (symbol, start, end, count, key) => events.Add($"{symbol},{start},{end},{count},{key}");
-            add(handler);
+            return Announced(events, () => add(handler), () => remove(handler), subscribe);
+        }
+
+        private static string Announced(BlockingCollection<string> events, Action attach, Action detach, Action subscribe)
+        {
+            attach();
             try
             {
                 subscribe();
@@ -51,7 +50,7 @@ namespace TCoreQuoteService.Tests
             }
             finally
             {
-                remove(handler);
+                detach();
             }
         }
 

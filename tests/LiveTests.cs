@@ -127,17 +127,26 @@ namespace TCoreQuoteService.Tests
         public void Greeks_ArriveWithDisplayStringsAndDerivedValues()
         {
             BlockingCollection<GreeksData> greeks = new BlockingCollection<GreeksData>();
-            Action<string, GreeksData> onGreeks = (symbol, data) => greeks.Add(data);
+            int deliveries = 0;
+            Action<string, GreeksData> onGreeks = (symbol, data) =>
+            {
+                greeks.Add(data);
+                // The first delivery holds the update worker while the two later records arrive.
+                if (Interlocked.Increment(ref deliveries) == 1)
+                {
+                    Thread.Sleep(600);
+                }
+            };
             service.OnGreeksData += onGreeks;
             GreeksData data;
             try
             {
                 service.SubGreeks(Call);
-                do
-                {
-                    data = Take(greeks);
-                }
-                while (data.StraddleString != "640");
+                data = Take(greeks);
+                // The later records were coalesced into one delivery of the same, updated data.
+                Assert.Same(data, Take(greeks));
+                Thread.Sleep(300);
+                Assert.Empty(greeks);
             }
             finally
             {

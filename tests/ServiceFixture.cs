@@ -35,6 +35,7 @@ namespace TCoreQuoteService.Tests
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Environment.SetEnvironmentVariable(QuoteHost.DataFileVariable, Path.Combine(AppContext.BaseDirectory, "data", "quotehost.json"));
             QuoteHost.TickInterval = TimeSpan.FromMilliseconds(50);
+            QuoteHost.ConnectLatency = TimeSpan.FromSeconds(1);
 
             Locator = HostServiceLocator.Start(TextWriter.Null);
             NotifyEventPlatform platform = (NotifyEventPlatform)Locator.GetInstance<IEventPlatformFactory>()
