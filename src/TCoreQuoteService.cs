@@ -250,7 +250,7 @@ namespace TCoreQuoteService
         /// <summary>
         /// The subscription worker's task: it drains SubUnsubQueue for the service it was given.
         /// </summary>
-        private static void UnSubExpiredSymbol(object param)
+        internal static void UnSubExpiredSymbol(object param)
         {
             DequeueSubUnsub((TCoreQuoteService)param);
         }

@@ -25,7 +25,7 @@ namespace TCoreQuoteService
         /// A worker that drains the subscription queue of the given service.
         /// </summary>
         public Worker(TCoreQuoteService service)
-            : this((object param) => { TCoreQuoteService.DequeueSubUnsub((TCoreQuoteService)param); })
+            : this(TCoreQuoteService.UnSubExpiredSymbol)
         {
             Param = service;
         }
