@@ -28,10 +28,9 @@ namespace TCoreQuoteService
                     q.EndTime = EndTime;
                     q.ExtParam = "ExtendGreeks=0;";
 
-                    // When a piecewise key is given, this assignment replaces the ExtendGreeks
-                    // setting rather than appending to it.
+                    // A piecewise key is appended after the ExtendGreeks setting.
                     if (!Utility.IsNullOrEmpty(PiecewiseKey))
-                        q.ExtParam = "PiecewiseKey=" + PiecewiseKey;
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
 
                     // The request is queued even when disconnected. It stays in the queue until a
                     // worker runs, so nothing is lost while offline.

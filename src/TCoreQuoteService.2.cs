@@ -152,7 +152,7 @@ namespace TCoreQuoteService
                 // On a cache miss, the symbol is used as a one-row lookup filter and the first row
                 // returned is taken. SymbolLookup caches symbols it hasn't seen.
                 var r = this.SymbolLookup(0, 1, symbol);
-                if (r.TotalCount <= 0)
+                if (r.TotalCount <= 0 || r.SymbolList.Count == 0)
                 {
                     return null;
                 }
@@ -237,6 +237,12 @@ namespace TCoreQuoteService
                                 var name = isVirtual ? _quoteApi.GetSymbolName(symbol) : symbolInfoArr[1];
                                 SymbolInfoBase symbolInfo = this.MakeSymbolInfo(symbol, out string exchange,
                                     out string classType);
+                                // A type other than S, F or O makes no symbol; the rest of the
+                                // page is still read.
+                                if (symbolInfo == null)
+                                {
+                                    continue;
+                                }
                                 symbolInfo.Name = symbolInfoArr.Length > 0 ? name : symbol;
                                 symbolInfo.ShortName = Util.GetProductShowName3(symbol);
 
@@ -262,7 +268,7 @@ namespace TCoreQuoteService
                                 }
 
                                 // A write lock can't be taken while this thread holds the read
-                                // lock, so the read lock is released first.
+                                // lock, so the read lock is released first and taken again after.
                                 try
                                 {
                                     if (readerWriterLockSlim.IsReadLockHeld == true)
@@ -287,6 +293,7 @@ namespace TCoreQuoteService
                                 finally
                                 {
                                     readerWriterLockSlim.ExitWriteLock();
+                                    readerWriterLockSlim.EnterReadLock();
                                 }
                             }
                         }
@@ -422,8 +429,8 @@ namespace TCoreQuoteService
             }
             finally
             {
-                // Exits only if still held, because a nested UseReadLock or the write section in
-                // SymbolLookup may already have released it. Exiting a lock that isn't held throws
+                // Exits only if still held, because a nested UseReadLock may already have
+                // released it. Exiting a lock that isn't held throws
                 // SynchronizationLockException.
                 if (readerWriterLockSlim.IsReadLockHeld == true)
                 {

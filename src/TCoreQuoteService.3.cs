@@ -215,7 +215,7 @@ namespace TCoreQuoteService
         protected void Connect(TCQuoteAPIEx quoteApi)
         {
             int result = TCoreAPI.Quote.Connect(_quoteApi, _connectType_);
-            _logManager.Info(string.Format("[{0}] TCoreQuoteService Connect result[{0}]", result));
+            _logManager.Info(string.Format("[{0}] TCoreQuoteService Connect result[{1}]", _shortID, result));
             // The subscription level is set right after the connect call, whatever result that
             // call returned.
             _quoteApi.SetSubscriptionLevel(1);
@@ -596,11 +596,12 @@ namespace TCoreQuoteService
                 };
                 return result;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logManager.Error(this, ex);
             }
 
-            // Any parse failure ends here, so callers must handle a null result.
+            // Any parse failure is logged and ends here, so callers must handle a null result.
             return null;
         }
     }

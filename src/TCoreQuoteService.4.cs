@@ -274,7 +274,7 @@ namespace TCoreQuoteService
 
                 quoteData.Month = lMonth.ToString();
                 quoteData.OpenInterest = (int)lOpenInterest;
-                quoteData.SettlementPrice = fEstimatePrice == long.MinValue ? long.MinValue : (long)(fEstimatePrice * 10000000000L);
+                quoteData.SettlementPrice = fSettlementPrice == long.MinValue ? long.MinValue : (long)(fSettlementPrice * 10000000000L);
                 quoteData.YOpenInterest = (int)lYOpenInterest;
 
                 // Display strings are built from the fields already scaled above. These calls must
@@ -380,6 +380,7 @@ namespace TCoreQuoteService
                 quoteData.SimPriceString = TCoreConvertToDisplay(quoteData.Symbol, quoteData.SimPrice);
 
                 quoteData.SimVolume = lSimVolume;
+                quoteData.BreakRefPrice = fBreakRefPrice == long.MinValue ? long.MinValue : (long)(fBreakRefPrice * 10000000000L);
                 quoteData.BreakRefPriceString = TCoreConvertToDisplay(quoteData.Symbol, quoteData.BreakRefPrice);
 
                 quoteData.TradeStatus = lTradeStatus;
@@ -396,12 +397,13 @@ namespace TCoreQuoteService
 
                 return quoteData;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _logManager.Error(this, ex);
             }
             // This is reached after any exception while reading or mapping the snapshot. Examples
             // are a missing "s" key, a symbol with fewer than three dot segments, or a price
-            // overflow. Nothing is logged, so callers get null and must check for it.
+            // overflow. It is logged, and callers get null and must check for it.
             return null;
         }
 	}

@@ -5,6 +5,7 @@ using Puzzle.Predefine.Enums.Service.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Utilities;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -644,8 +645,8 @@ namespace TCoreQuoteService
                     return "-";
                 }
                 // This per-symbol memo cache is read and written outside _coverterLock_, so it is
-                // only protected if callers do not run concurrently.
-                Dictionary<Int64, string> dctCTD = null;
+                // a concurrent one, and a memo another thread added first is the one kept.
+                ConcurrentDictionary<Int64, string> dctCTD = null;
                 if (_dctConvertToDsp.ContainsKey(symbolkey))
                 {
                     dctCTD = _dctConvertToDsp[symbolkey];
@@ -656,8 +657,8 @@ namespace TCoreQuoteService
                 }
                 else
                 {
-                    dctCTD = new Dictionary<Int64, string>();
-                    _dctConvertToDsp[symbolkey] = dctCTD;
+                    dctCTD = new ConcurrentDictionary<Int64, string>();
+                    dctCTD = _dctConvertToDsp.GetOrAdd(symbolkey, dctCTD);
                 }
 
                 string result;
@@ -701,8 +702,8 @@ namespace TCoreQuoteService
                     _coverterLock_.ReleaseReaderLock();
                 }
                 // The reader lock is released before the writer lock is taken, so another thread
-                // can add the same symbol in between. A second Add would then throw, and the outer
-                // catch would return "-" for that call.
+                // can add the same symbol in between; the write below then stores the same
+                // divisor again.
                 try
                 {
                     _coverterLock_.AcquireWriterLock(Timeout.Infinite);
@@ -741,7 +742,7 @@ namespace TCoreQuoteService
                     }
                     // Every non-fractional symbol is given the fixed divisor 10000000000, meaning
                     // the raw value carries ten implied decimal places.
-                    _convertDict_.Add(symbolkey, 10000000000);
+                    _convertDict_[symbolkey] = 10000000000;
                     result = (Normalize((decimal)lng / 10000000000)).ToString("f" + decimalPlace.ToString());
                     dctCTD[lng] = result;
                     return result;

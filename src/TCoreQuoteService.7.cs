@@ -447,8 +447,8 @@ namespace TCoreQuoteService
                     case "Volatility":
                         gd.Volatility = quote.GetGreeksValue(modified);
                         gd.VolatilityString = GreeksConvertToDisplay(1, gd.Volatility, frac_IV, 0);
-                        recalcYCSkew = true;
-                        recalcYPSkew = true;
+                        recalcCSkew = true;
+                        recalcPSkew = true;
                         recalcVol = true;
                         break;
 
@@ -776,7 +776,7 @@ namespace TCoreQuoteService
                     // rounding. For example, "25.0" and "20.5" give ▲4.5. When the two are equal,
                     // StraddleChangeString stays "-".
                     decimal d = (decimal.Parse(gd.StraddleString) - decimal.Parse(gd.YStraddleString));
-                    gd.StraddleChange = (long)(d) * 10000000000;
+                    gd.StraddleChange = (long)(d * 10000000000);
                     if (d < 0)
                     {
                         gd.StraddleChangeString = string.Format("▼{0}", Math.Abs(d));
@@ -801,8 +801,8 @@ namespace TCoreQuoteService
             long value = long.MinValue;
 
             // Today's call and put skews are measured against the current Volatility. The previous
-            // day's skews are measured against PreImpVol. That is why a change to either
-            // Volatility or PreImpVol flags both Y skews.
+            // day's skews are measured against PreImpVol. That is why a change to Volatility flags
+            // today's skews, and one to PreImpVol flags both Y skews.
             if (recalcCSkew == true)
             {
                 CPIVToCPSkew(gd.CallD, gd.Volatility, out tmp, out value);

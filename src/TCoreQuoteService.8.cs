@@ -756,9 +756,7 @@ namespace TCoreQuoteService
                         temp.ExtParam = "ExtendGreeks=0;";
                         if (!Utility.IsNullOrEmpty(PiecewiseKey))
                         {
-                            // This assignment replaces ExtParam, so the "ExtendGreeks=0;" prefix
-                            // is not sent when PiecewiseKey is given.
-                            temp.ExtParam = "PiecewiseKey=" + PiecewiseKey;
+                            temp.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                         }
                         SubUnsubQueue.Enqueue(temp);
                     }

@@ -129,9 +129,10 @@ namespace TCoreQuoteService
         private readonly Dictionary<string, QuoteData> _dctQuoteData = new Dictionary<string, QuoteData>();
         private readonly Dictionary<string, GreeksData> _dctGreeksData = new Dictionary<string, GreeksData>();
 
-        // Display text caches: per symbol and raw value, and per rounded Greeks value.
-        private readonly Dictionary<string, Dictionary<long, string>> _dctConvertToDsp = new Dictionary<string, Dictionary<long, string>>();
-        private readonly Dictionary<string, string> _dctGreeksConvertToDsp = new Dictionary<string, string>();
+        // Display text caches: per symbol and raw value, and per rounded Greeks value. The quote
+        // threads share them.
+        private readonly ConcurrentDictionary<string, ConcurrentDictionary<long, string>> _dctConvertToDsp = new ConcurrentDictionary<string, ConcurrentDictionary<long, string>>();
+        private readonly ConcurrentDictionary<string, string> _dctGreeksConvertToDsp = new ConcurrentDictionary<string, string>();
 
         // History batches, keyed "symbol,start,end" or "symbol,piecewiseKey,end".
         private readonly Dictionary<string, TechanicalAnalysis> dict_minK = new Dictionary<string, TechanicalAnalysis>();
@@ -277,6 +278,12 @@ namespace TCoreQuoteService
                     LoadAllSymbolInfos();
                 }).ContinueWith((task) =>
                  {
+                     // A failed reload is logged and announces nothing.
+                     if (task.IsFaulted)
+                     {
+                         _logManager.Error(this, task.Exception);
+                         return;
+                     }
                      symbolInfoUpdateEventPlatform.Publish();
 
                      // The delegate is copied first so a handler removed on another thread between
@@ -379,7 +386,7 @@ namespace TCoreQuoteService
                             Code = exchangeRow.Item1,
                             Name = exchangeRow.Item2,
                             ClissifyName = loadName,
-                            SymbolType = SymbolType.Futures
+                            SymbolType = SymbolType.Stock
                         };
 
                     // Each request narrows the tree by one more level. The empty strings mark the
@@ -419,6 +426,12 @@ namespace TCoreQuoteService
                         // The link to the real exchange is set only after the symbols are created,
                         // because CreateSymbolInfoBase may rewrite exchangeInfo.Code first.
                         classInfo.ExchangeInfo = exchangeInfo;
+
+                        if (!symbolTypeClassInfosMap.ContainsKey(classInfo.SymbolType))
+                        {
+                            symbolTypeClassInfosMap.Add(classInfo.SymbolType, new HashSet<ClassTypeInfo>());
+                        }
+                        symbolTypeClassInfosMap[classInfo.SymbolType].Add(classInfo);
 
                         //这里不需要CheckVirtualAndIndex，因为分类的Type是确实值。能Check的时机是商品代码那一层.所以在CreateSymbolInfoBase做
                         var key = GetClassTypeInfoKey(exchangeInfo.Code, classInfo.Code, classInfo.SymbolType.ToString());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 
 using TCQuoteWrapperAPILib;
@@ -33,7 +34,7 @@ namespace TCoreQuoteService
                 // Strings are cached per symbol and raw value only. The precision derived from
                 // spread_tick_size is not part of the key, so the first string built for a value
                 // is returned on every later call for that value.
-                Dictionary<long, string> dctCache = null;
+                ConcurrentDictionary<long, string> dctCache = null;
                 if (_dctConvertToDsp.ContainsKey(symbolkey))
                 {
                     dctCache = _dctConvertToDsp[symbolkey];
@@ -44,8 +45,8 @@ namespace TCoreQuoteService
                 }
                 else
                 {
-                    dctCache = new Dictionary<long, string>();
-                    _dctConvertToDsp[symbolkey] = dctCache;
+                    dctCache = new ConcurrentDictionary<long, string>();
+                    dctCache = _dctConvertToDsp.GetOrAdd(symbolkey, dctCache);
                 }
 
                 string str;

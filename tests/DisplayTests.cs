@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using Puzzle.Host;
 using Puzzle.Predefine.Enum;
 using Puzzle.Predefine.Interfaces.Services;
@@ -26,6 +28,11 @@ namespace TCoreQuoteService.Tests
             Assert.Equal("101 16/32", service.TCoreConvertToDisplay("TC.F.CBT.ZB.202503", 1015000000000));
             Assert.Equal("-", service.TCoreConvertToDisplay(Future, long.MinValue));
             Assert.Equal("-", service.TCoreConvertToDisplay("TC.F.XXX.NONE.202501", 1));
+
+            // Callers on several threads share the cached texts.
+            string[] texts = new string[200000];
+            Parallel.For(0, texts.Length, i => texts[i] = service.TCoreConvertToDisplay("TC.F.TWF.FITX.202502", (i + 1) * 10000000000L));
+            Assert.Equal(Enumerable.Range(1, texts.Length).Select(i => i.ToString()), texts);
         }
 
         [Fact]

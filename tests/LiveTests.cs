@@ -2,7 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using System.Threading;
+using Puzzle.Host;
 using Puzzle.Predefine.Domains.Services.Quote;
+using Puzzle.Predefine.Enum;
+using Puzzle.Predefine.Interfaces.Services;
 using TCQuoteWrapperAPILib;
 using Xunit;
 using static TCoreQuoteService.Tests.ServiceFixture;
@@ -12,10 +15,12 @@ namespace TCoreQuoteService.Tests
     [Collection("service")]
     public class LiveTests
     {
+        private readonly ServiceFixture fixture;
         private readonly TCoreQuoteService service;
 
         public LiveTests(ServiceFixture fixture)
         {
+            this.fixture = fixture;
             service = fixture.Service;
         }
 
@@ -178,6 +183,30 @@ namespace TCoreQuoteService.Tests
                 service.OnGreeksData -= onAgain;
                 service.UnSubGreeks(Call);
             }
+
+            GobalSetting setting = (GobalSetting)fixture.Locator.GetInstance<IGobalSetting>();
+            BlockingCollection<GreeksData> put = new BlockingCollection<GreeksData>();
+            Action<string, GreeksData> onPut = (symbol, next) => put.Add(next);
+            setting.MarginIsIntegerType = MarginIsIntegerTypeEnum.Yes;
+            service.OnGreeksData += onPut;
+            try
+            {
+                service.SubGreeks(Put);
+                GreeksData putData = Take(put);
+                // Straddles with two decimals keep their whole change, 2.25.
+                Assert.Equal(("32.25", "30.00", "▲2.25", 22500000000L, "6.98%"),
+                    (putData.StraddleString, putData.YStraddleString, putData.StraddleChangeString, putData.StraddleChange, putData.StraddleChangePercentString));
+                // A later Volatility alone measures today's call skew again: 0.02 over 0.4.
+                Eventually(() => putData.CSkewString == "5.00");
+                // Lets the update worker's pass end before the next test.
+                Thread.Sleep(300);
+            }
+            finally
+            {
+                setting.MarginIsIntegerType = MarginIsIntegerTypeEnum.No;
+                service.OnGreeksData -= onPut;
+                service.UnSubGreeks(Put);
+            }
         }
 
         [Fact]
@@ -206,11 +235,12 @@ namespace TCoreQuoteService.Tests
         {
             BlockingCollection<string> quotes = new BlockingCollection<string>();
             BlockingCollection<string> greeks = new BlockingCollection<string>();
-            Action<string, string, QuoteData> onQuote = (leg, date, quote) => quotes.Add(leg + "|" + date + "|" + quote.TradingPriceString);
+            Action<string, string, QuoteData> onQuote = (leg, date, quote) => quotes.Add(leg + "|" + date + "|" + quote.TradingPriceString + "|" + quote.SettlementPriceString);
             Action<string, string, GreeksData> onGreeks = (leg, date, data) => greeks.Add(leg + "|" + date + "|" + data.Delta);
             service.OnSnapshotQuoteData += onQuote;
             service.OnSnapshotGreeksData += onGreeks;
-            string[] expectedQuotes = { Call + "|20250102|185.5", Put + "|20250102|120.0", Call + "|20250103|190.0", Put + "|20250103|115.5" };
+            // The call of the first day carries a settlement and an estimated price.
+            string[] expectedQuotes = { Call + "|20250102|185.5|184.0", Put + "|20250102|120.0|-", Call + "|20250103|190.0|-", Put + "|20250103|115.5|-" };
             string[] expectedGreeks = { Call + "|20250102|5234000000", Put + "|20250102|-4766000000", Call + "|20250103|5234000000", Put + "|20250103|-4766000000" };
             try
             {

@@ -22,9 +22,12 @@ namespace TCoreQuoteService.Tests
         public void SymbolTables_AreLoadedFromTheClassificationTreeAndPublished()
         {
             Assert.True(fixture.Published > 0);
-            Assert.Equal(new[] { "SSE", "TSE", "TWF", "TWF" }, service.GetAllExchangeInfos().Select(e => e.Code).OrderBy(c => c, StringComparer.Ordinal));
+            Assert.Equal(new[] { "OTC", "SSE", "TSE", "TWF", "TWF" }, service.GetAllExchangeInfos().Select(e => e.Code).OrderBy(c => c, StringComparer.Ordinal));
             Assert.Equal("TWF", Assert.Single(service.GetExchangeInfos(SymbolType.Futures)).Code);
-            Assert.Equal(new[] { "510050", "FITX", "HOT", "INDEX", "TXO" }, service.GetAllClassInfos().Select(c => c.Code).OrderBy(c => c, StringComparer.Ordinal));
+            // A stock exchange with no contracts is still filed under stocks.
+            Assert.Equal(new[] { "OTC", "TSE" }, service.GetExchangeInfos(SymbolType.Stock).Select(e => e.Code).OrderBy(c => c, StringComparer.Ordinal));
+            Assert.Equal(new[] { "2330", "510050", "FITX", "HOT", "INDEX", "TXO" }, service.GetAllClassInfos().Select(c => c.Code).OrderBy(c => c, StringComparer.Ordinal));
+            Assert.Equal("2330", Assert.Single(service.GetClassInfos(SymbolType.Stock)).Code);
             ClassTypeInfo txo = Assert.Single(service.GetClassInfos(SymbolType.Option), c => c.Code == "TXO");
             Assert.Equal(new[] { "23000", "23050.5" }, txo.StrikeList);
             Assert.Equal("202501", txo.HOT);
@@ -87,6 +90,12 @@ namespace TCoreQuoteService.Tests
 
             Assert.Null(service.GetSymbolInfo("TC.F.CME.NQ.202503"));
             Assert.Null(service.GetSymbolInfo(""));
+
+            // A code of another type makes no symbol, and the rest of the page is still read.
+            Assert.Null(service.GetSymbolInfo("TC.SP.Algo.FITX"));
+            SymbolLookupStruct fitx = service.SymbolLookup(0, 10, "FITX");
+            Assert.Contains(fitx.SymbolList, s => s.Symbol == "TC.F.TWF.FITX.202503");
+            Assert.DoesNotContain(fitx.SymbolList, s => s.Symbol == "TC.SP.Algo.FITX");
         }
 
         [Fact]
