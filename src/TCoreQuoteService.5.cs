@@ -657,8 +657,7 @@ namespace TCoreQuoteService
                 }
                 else
                 {
-                    dctCTD = new ConcurrentDictionary<Int64, string>();
-                    dctCTD = _dctConvertToDsp.GetOrAdd(symbolkey, dctCTD);
+                    dctCTD = _dctConvertToDsp.GetOrAdd(symbolkey, new ConcurrentDictionary<Int64, string>());
                 }
 
                 string result;

@@ -610,15 +610,7 @@ namespace TCoreQuoteService
             }
             else
             {
-                modifiedList = new List<string>();
-                foreach (string szFieldData in strModified.Split(';'))
-                {
-                    string[] FieldDataInt = szFieldData.Split(':');
-                    if (FieldDataInt[0] == "T")
-                    {
-                        modifiedList.Add(FieldDataInt[1]);
-                    }
-                }
+                modifiedList = GetModifiedNames(strModified);
             }
 
             for (int j = 0; j < modifiedList.Count; j++)

@@ -10,6 +10,26 @@ namespace TCoreQuoteService
     public partial class TCoreQuoteService : ISymbolInfoService, IQuoteService
     {
         /// <summary>
+        /// The field names of an incremental update.
+        /// </summary>
+        private static List<string> GetModifiedNames(string strModified)
+        {
+            List<string> modifiedList = new List<string>();
+            // strModified holds entries like "T:Name", separated by ';'. Entries whose prefix
+            // is not "T" are ignored. An empty string splits into one empty entry whose prefix
+            // is "", so nothing is added and nothing is updated.
+            foreach (string szFieldData in strModified.Split(';'))
+            {
+                string[] FieldDataInt = szFieldData.Split(':');
+                if (FieldDataInt[0] == "T")
+                {
+                    modifiedList.Add(FieldDataInt[1]);
+                }
+            }
+            return modifiedList;
+        }
+
+        /// <summary>
         /// Applies one analytics update to gd. When bUpdAll is true, every field in the fixed list
         /// below is copied. Otherwise only the names that strModified marks with the "T" prefix are
         /// copied. Derived values (straddle, skews, day-over-day changes) are only flagged inside
@@ -54,18 +74,7 @@ namespace TCoreQuoteService
             }
             else
             {
-                modifiedList = new List<string>();
-                // strModified holds entries like "T:Name", separated by ';'. Entries whose prefix
-                // is not "T" are ignored. An empty string splits into one empty entry whose prefix
-                // is "", so nothing is added and nothing is updated.
-                foreach (string szFieldData in strModified.Split(';'))
-                {
-                    string[] FieldDataInt = szFieldData.Split(':');
-                    if (FieldDataInt[0] == "T")
-                    {
-                        modifiedList.Add(FieldDataInt[1]);
-                    }
-                }
+                modifiedList = GetModifiedNames(strModified);
             }
 
             for (int j = 0; j < modifiedList.Count; j++)

@@ -45,8 +45,7 @@ namespace TCoreQuoteService
                 }
                 else
                 {
-                    dctCache = new ConcurrentDictionary<long, string>();
-                    dctCache = _dctConvertToDsp.GetOrAdd(symbolkey, dctCache);
+                    dctCache = _dctConvertToDsp.GetOrAdd(symbolkey, new ConcurrentDictionary<long, string>());
                 }
 
                 string str;
