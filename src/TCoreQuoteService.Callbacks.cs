@@ -290,7 +290,7 @@ namespace TCoreQuoteService
             {
                 // Type 7 is user-defined data, type 1 is quotes and type 6 is Greeks. Other data
                 // types are ignored.
-                if (dataType == 7)
+                if (dataType == (int)ApiParam.EF_Greeks1MRawQry)
                 {
                     // Nothing is converted or queued unless a handler is attached.
                     if (this.OnUserDefineData != null)
@@ -320,7 +320,7 @@ namespace TCoreQuoteService
                 else
                 {
                     #region 報價
-                    if (dataType == 1)
+                    if (dataType == (int)ApiParam.EF_RealQryData)
                     {
                         // Updates are only queued while a handler is attached. Null payloads are
                         // ignored.
@@ -330,13 +330,13 @@ namespace TCoreQuoteService
                             QuoteData qData = null;
                             switch (symbolType)
                             {
-                                case 1:
+                                case (int)TCQuoteAPIEx.QuerySymbolType.Stock:
                                     symbol = ((QuoteDataStock)quoteData).Symbol;
                                     break;
-                                case 2:
+                                case (int)TCQuoteAPIEx.QuerySymbolType.Futures:
                                     symbol = ((QuoteDataFuture)quoteData).Symbol;
                                     break;
-                                case 3:
+                                case (int)TCQuoteAPIEx.QuerySymbolType.BlockUpdate:
                                     // The option conversion runs before the lock, so the lock is
                                     // held only for the dictionary updates.
                                     qData = GetOptionsQuote((QuoteDataOption)quoteData, strModified);
@@ -358,7 +358,7 @@ namespace TCoreQuoteService
                                 }
                                 _QuoteUpdateDicct_.Add(symbol, symbol);
                                 quoteUptQueue.Enqueue(symbol);
-                                if (symbolType == 3)
+                                if (symbolType == (int)TCQuoteAPIEx.QuerySymbolType.BlockUpdate)
                                 {
                                     // Options store the converted QuoteData built above. Stocks
                                     // and futures store the raw feed object.
@@ -380,7 +380,7 @@ namespace TCoreQuoteService
                     }
                     #endregion
                     #region 希爾
-                    if (dataType == 6)
+                    if (dataType == (int)ApiParam.EF_GreeksRealQryData)
                     {
                         if (this.OnGreeksData != null && quoteData != null)
                         {
@@ -460,7 +460,7 @@ namespace TCoreQuoteService
             {
                 // A snapshot without an "s" key throws here. The method then returns null rather
                 // than a partially filled GreeksData.
-                string symbolCode = _quoteApi.SymbolLookup(-3, jobj3["s"].ToString());
+                string symbolCode = _quoteApi.SymbolLookup((int)eTCE_SymbolInputType.tceSYM_SYMBOL, jobj3["s"].ToString());
 
                 decimal ImpVol = GetDecimalFromJObject(jobj3, "iv"),
                         MIV = GetDecimalFromJObject(jobj3, "miv"),

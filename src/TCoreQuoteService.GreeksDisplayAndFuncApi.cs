@@ -2,6 +2,7 @@ using System;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using Puzzle.Predefine.Enum;
 using Puzzle.Predefine.Utilities;
+using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
 {
@@ -563,8 +564,8 @@ namespace TCoreQuoteService
                         QueueObject temp = default(QueueObject);
                         // DataType 7 marks a user-defined subscription. SubUnsubType 1 is
                         // subscribe and 2 is unsubscribe; the Worker reads both fields.
-                        temp.DataType = 7;
-                        temp.SubUnsubType = 1;
+                        temp.DataType = (int)ApiParam.EF_Greeks1MRawQry;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
                         temp.Symbol = Symbol;
                         temp.ExtParam = ExtParam;
                         SubUnsubQueue.Enqueue(temp);
@@ -607,8 +608,8 @@ namespace TCoreQuoteService
                         QueueObject temp = default(QueueObject);
                         // Same DataType 7 entry as SubUserDefine, with SubUnsubType 2 for
                         // unsubscribe.
-                        temp.DataType = 7;
-                        temp.SubUnsubType = 2;
+                        temp.DataType = (int)ApiParam.EF_Greeks1MRawQry;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                         temp.Symbol = Symbol;
                         temp.ExtParam = ExtParam;
                         SubUnsubQueue.Enqueue(temp);
@@ -651,8 +652,8 @@ namespace TCoreQuoteService
                         QueueObject temp = default(QueueObject);
                         // DataType 10 requests history ticks for the StartTime to EndTime window.
                         // GreeksType is passed on to the worker unchanged.
-                        temp.DataType = 10;
-                        temp.SubUnsubType = 1;
+                        temp.DataType = (int)ApiParam.EF_HistoryTickData;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
                         temp.Symbol = Symbol;
                         temp.StartTime = StartTime;
                         temp.EndTime = EndTime;
@@ -695,8 +696,8 @@ namespace TCoreQuoteService
                         QueueObject temp = default(QueueObject);
                         // Mirrors SubHistoryTick with SubUnsubType 2. The time window and
                         // GreeksType should match the subscribe call.
-                        temp.DataType = 10;
-                        temp.SubUnsubType = 2;
+                        temp.DataType = (int)ApiParam.EF_HistoryTickData;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                         temp.Symbol = Symbol;
                         temp.StartTime = StartTime;
                         temp.EndTime = EndTime;
@@ -748,8 +749,8 @@ namespace TCoreQuoteService
                         QueueObject temp = default(QueueObject);
                         // DataType 9 is shared by the minute-greeks, IV and PC-ratio requests. The
                         // ExtendGreeks value in ExtParam, 0, 1 or 2, tells them apart.
-                        temp.DataType = 9;
-                        temp.SubUnsubType = 1;
+                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
                         temp.Symbol = Symbol;
                         temp.StartTime = StartTime;
                         temp.EndTime = EndTime;
@@ -793,8 +794,8 @@ namespace TCoreQuoteService
                 {
                     {
                         QueueObject temp = default(QueueObject);
-                        temp.DataType = 9;
-                        temp.SubUnsubType = 1;
+                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
                         temp.Symbol = Symbol;
                         temp.StartTime = StartTime;
                         temp.EndTime = EndTime;
@@ -842,8 +843,8 @@ namespace TCoreQuoteService
                 {
                     {
                         QueueObject temp = default(QueueObject);
-                        temp.DataType = 9;
-                        temp.SubUnsubType = 1;
+                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
+                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
                         temp.Symbol = Symbol;
                         temp.StartTime = StartTime;
                         temp.EndTime = EndTime;

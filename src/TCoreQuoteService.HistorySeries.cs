@@ -21,8 +21,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 20;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_SecGreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -75,8 +75,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 20;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_SecGreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -118,8 +118,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 2;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_Kline;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -160,8 +160,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 700;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_SecKLine;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -218,8 +218,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 20;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_SecGreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -275,8 +275,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 20;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_SecGreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -334,8 +334,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 2;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_Kline;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -377,8 +377,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 3;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_PKline;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -415,8 +415,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 3;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_PKline;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -468,8 +468,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 4;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_MinK;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -510,8 +510,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 4;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_MinK;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -566,8 +566,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 5;
-                    q.SubUnsubType = 1;
+                    q.DataType = (int)ApiParam.EF_DayK;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;
@@ -605,8 +605,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject q = new QueueObject();
-                    q.DataType = 5;
-                    q.SubUnsubType = 2;
+                    q.DataType = (int)ApiParam.EF_DayK;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     q.Symbol = Symbol;
                     q.StartTime = StartTime;
                     q.EndTime = EndTime;

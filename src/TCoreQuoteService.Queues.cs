@@ -42,7 +42,7 @@ namespace TCoreQuoteService
 
                 switch (queueObj.DataType)
                 {
-                    case 1://即時行情
+                    case (int)ApiParam.EF_RealQryData://即時行情
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -52,19 +52,19 @@ namespace TCoreQuoteService
                     // Cases 2 through 900 have no break and fall through to the shared block
                     // below, so every one of them gets the symbol, the time range and, when
                     // present, ExtParam.
-                    case 2://成交價量走勢
+                    case (int)ApiParam.EF_Kline://成交價量走勢
 
 
-                    case 3://委買賣價量走勢
+                    case (int)ApiParam.EF_PKline://委買賣價量走勢
 
 
-                    case 4://分K走勢(盤中分K)
+                    case (int)ApiParam.EF_MinK://分K走勢(盤中分K)
 
 
-                    case 5://日K走勢
+                    case (int)ApiParam.EF_DayK://日K走勢
 
 
-                    case 700://秒K走勢
+                    case (int)ApiParam.EF_SecKLine://秒K走勢
 
 
                     case 900://歷史IV行情
@@ -84,7 +84,7 @@ namespace TCoreQuoteService
                     // When the request has no greeks type, it falls back to the app common
                     // property and then to the persisted global value, and "REAL" is used only
                     // when both are empty.
-                    case 6:// 即時希臘字母                        
+                    case (int)ApiParam.EF_GreeksRealQryData:// 即時希臘字母                        
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -113,7 +113,7 @@ namespace TCoreQuoteService
 
                         break;
 
-                    case 7:// Greeks歷史資料     
+                    case (int)ApiParam.EF_Greeks1MRawQry:// Greeks歷史資料     
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -121,7 +121,7 @@ namespace TCoreQuoteService
 
                         break;
 
-                    case 9:// 歷史IV行情
+                    case (int)ApiParam.EF_GreeksRawData:// 歷史IV行情
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -142,7 +142,7 @@ namespace TCoreQuoteService
                         }
                         break;
 
-                    case 10://歷史時間刻度行情
+                    case (int)ApiParam.EF_HistoryTickData://歷史時間刻度行情
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -152,7 +152,7 @@ namespace TCoreQuoteService
 
                         break;
 
-                    case 19:// 歷史IV行情
+                    case (int)ApiParam.EF_GreeksRawDataDay:// 歷史IV行情
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
@@ -170,7 +170,7 @@ namespace TCoreQuoteService
                         }
                         break;
 
-                    case 20:// 歷史 Greeks
+                    case (int)ApiParam.EF_SecGreeksRawData:// 歷史 Greeks
 
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;

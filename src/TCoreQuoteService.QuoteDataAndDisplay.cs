@@ -154,7 +154,7 @@ namespace TCoreQuoteService
                     }
                 }
 
-                if (dataType == 700) // 1SEC
+                if (dataType == (int)TCQuoteWrapperAPILib.ApiParam.EF_SecKLine) // 1SEC
                 {
                     if (this.On1SecData != null)
                     {

@@ -20,7 +20,7 @@ namespace TCoreQuoteService
             {
                 // When the "s" key is missing, the indexer returns null and ToString throws, so
                 // the method returns null.
-                var strSymbol = _quoteApi.SymbolLookup(-3, jobj3["s"].ToString());
+                var strSymbol = _quoteApi.SymbolLookup((int)TCQuoteWrapperAPILib.eTCE_SymbolInputType.tceSYM_SYMBOL, jobj3["s"].ToString());
 
                 var strSymbolName = GetStringFromJObject(jobj3, "sn");
                 var strSymbolType = GetStringFromJObject(jobj3, "ts");

@@ -3,6 +3,7 @@ using Puzzle.Predefine.Enum.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using System;
 using System.Threading;
+using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
 {
@@ -20,8 +21,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 9;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -96,8 +97,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 9;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -162,8 +163,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 9;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -226,8 +227,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 19;
-                    _qO.SubUnsubType = 1;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -272,8 +273,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 19;
-                    _qO.SubUnsubType = 1;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -319,8 +320,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 19;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -369,8 +370,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 19;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -419,7 +420,7 @@ namespace TCoreQuoteService
                 {
                     QueueObject _qO = new QueueObject();
                     _qO.DataType = 900;
-                    _qO.SubUnsubType = 2;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
@@ -593,7 +594,7 @@ namespace TCoreQuoteService
                         {
                             QueueObject _qO = new QueueObject();
                             _qO.DataType = 900;
-                            _qO.SubUnsubType = 1;
+                            _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                             _qO.Symbol = Product;
                             _qO.StartTime = _sbucache;
                             _qO.EndTime = _educache;
@@ -646,8 +647,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 1;
-                    _qO.SubUnsubType = 1;
+                    _qO.DataType = (int)ApiParam.EF_RealQryData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     _qO.Symbol = Symbol;
                     SubUnsubQueue.Enqueue(_qO);
                     if (_isConnected)
@@ -685,8 +686,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 1;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_RealQryData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     SubUnsubQueue.Enqueue(_qO);
                     if (_isConnected)
@@ -727,8 +728,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 6;
-                    _qO.SubUnsubType = 1;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRealQryData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     _qO.Symbol = Symbol;
                     _qO.GreeksType = GreeksType;
                     SubUnsubQueue.Enqueue(_qO);
@@ -771,8 +772,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 6;
-                    _qO.SubUnsubType = 2;
+                    _qO.DataType = (int)ApiParam.EF_GreeksRealQryData;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
                     _qO.Symbol = Symbol;
                     _qO.GreeksType = GreeksType;
                     SubUnsubQueue.Enqueue(_qO);
@@ -862,8 +863,8 @@ namespace TCoreQuoteService
                 if (_quoteApi != null)
                 {
                     QueueObject _qO = new QueueObject();
-                    _qO.DataType = 700;
-                    _qO.SubUnsubType = 1;
+                    _qO.DataType = (int)ApiParam.EF_SecKLine;
+                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
