@@ -181,23 +181,23 @@ namespace TCoreQuoteService
                     return;
                 }
 
-                SecGreeksDataCount sgDaata = value as SecGreeksDataCount;
-                if (sgDaata != null)
+                SecGreeksDataCount sgData = value as SecGreeksDataCount;
+                if (sgData != null)
                 {
                     // One-second Greeks data handles only ExtendGreeks 0 and 1.
-                    if (sgDaata.ExtendGreeks == 0)
+                    if (sgData.ExtendGreeks == 0)
                     {
                         if (this.On1SecGreeksData != null)
                         {
-                            this.On1SecGreeksData(sgDaata.Symbol, sgDaata.StartTime, sgDaata.EndTime, sgDaata.Count,sgDaata.PiecewiseKey);
+                            this.On1SecGreeksData(sgData.Symbol, sgData.StartTime, sgData.EndTime, sgData.Count,sgData.PiecewiseKey);
                         }
                     }
 
-                    else if (sgDaata.ExtendGreeks == 1)
+                    else if (sgData.ExtendGreeks == 1)
                     {
                         if (this.On1SecIvData != null)
                         {
-                            this.On1SecIvData(sgDaata.Symbol, sgDaata.StartTime, sgDaata.EndTime, sgDaata.Count, sgDaata.PiecewiseKey);
+                            this.On1SecIvData(sgData.Symbol, sgData.StartTime, sgData.EndTime, sgData.Count, sgData.PiecewiseKey);
                         }
                     }
                     return;
@@ -348,15 +348,15 @@ namespace TCoreQuoteService
                             // the order in which symbols first arrived. The queue, the object map
                             // and the type map are all filled under this one lock so they stay
                             // consistent with each other.
-                            lock (_QuoteUpdateDicct_)
+                            lock (_QuoteUpdateDict_)
                             {
-                                if (_QuoteUpdateDicct_.ContainsKey(symbol))
+                                if (_QuoteUpdateDict_.ContainsKey(symbol))
                                 {
                                     // Returning here also skips the Resume below. The worker is
                                     // already due to handle this symbol.
                                     return;
                                 }
-                                _QuoteUpdateDicct_.Add(symbol, symbol);
+                                _QuoteUpdateDict_.Add(symbol, symbol);
                                 quoteUptQueue.Enqueue(symbol);
                                 if (symbolType == (int)TCQuoteAPIEx.QuerySymbolType.BlockUpdate)
                                 {
@@ -392,13 +392,13 @@ namespace TCoreQuoteService
                             string key = gData.Symbol + "," + gData.GreeksType;
                             // This is the same pending-set scheme as for quotes, using its own
                             // lock and dictionary.
-                            lock (_GreeksUpdateDicct_)
+                            lock (_GreeksUpdateDict_)
                             {
-                                if (_GreeksUpdateDicct_.ContainsKey(key))
+                                if (_GreeksUpdateDict_.ContainsKey(key))
                                 {
                                     return;
                                 }
-                                _GreeksUpdateDicct_.Add(key, key);
+                                _GreeksUpdateDict_.Add(key, key);
                                 grkUptQueue.Enqueue(key);
                                 grkUptToObj.Add(key, gData);
                             }

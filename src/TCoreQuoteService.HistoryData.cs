@@ -329,7 +329,7 @@ namespace TCoreQuoteService
                         }
 
                         decimal result_PCVolRatio = 0M;
-                        decimal result_PCOIRaito = 0M;
+                        decimal result_PCOIRatio = 0M;
 
                         // A ratio is computed only when its call side is positive. This avoids
                         // dividing by zero and leaves the ratio at 0 otherwise. For PutVol = 300
@@ -341,7 +341,7 @@ namespace TCoreQuoteService
 
                         if (result_CallOI > 0)
                         {
-                            result_PCOIRaito = (decimal)result_PutOI / (decimal)result_CallOI * 100;
+                            result_PCOIRatio = (decimal)result_PutOI / (decimal)result_CallOI * 100;
                         }
 
 
@@ -358,7 +358,7 @@ namespace TCoreQuoteService
                         tmp.CallOI = result_CallOI;
                         tmp.PutOI = result_PutOI; 
                         tmp.PCVolRatio = result_PCVolRatio;
-                        tmp.PCOIRatio = result_PCOIRaito;
+                        tmp.PCOIRatio = result_PCOIRatio;
 
                         if (Index == tmpMinPCRatio.ItemCount - 1)
                         {

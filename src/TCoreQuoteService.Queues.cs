@@ -501,7 +501,7 @@ namespace TCoreQuoteService
             qSymbolToTypeU.Clear();
             grkObjU.Clear();
 
-            lock (_QuoteUpdateDicct_)
+            lock (_QuoteUpdateDict_)
             {
                 string symbol = ""; object obj;
                 while (quoteUptQueue.TryDequeue(out symbol))
@@ -518,7 +518,7 @@ namespace TCoreQuoteService
                 }
                 // The source dictionaries are cleared inside the same lock as the drain, so
                 // updates that arrive later belong to the next pass.
-                _QuoteUpdateDicct_.Clear();
+                _QuoteUpdateDict_.Clear();
                 quoteUptToObj.Clear();
                 quoteSymbolToType.Clear();
             }
@@ -567,7 +567,7 @@ namespace TCoreQuoteService
                 }
             }
 
-            lock (_GreeksUpdateDicct_)
+            lock (_GreeksUpdateDict_)
             {
                 string identifier;
                 while (grkUptQueue.TryDequeue(out identifier))
@@ -579,7 +579,7 @@ namespace TCoreQuoteService
 
                 }
 
-                _GreeksUpdateDicct_.Clear();
+                _GreeksUpdateDict_.Clear();
                 grkUptToObj.Clear();
             }
 

@@ -644,7 +644,7 @@ namespace TCoreQuoteService
                 {
                     return "-";
                 }
-                // This per-symbol memo cache is read and written outside _coverterLock_, so it is
+                // This per-symbol memo cache is read and written outside _converterLock_, so it is
                 // a concurrent one, and a memo another thread added first is the one kept.
                 ConcurrentDictionary<Int64, string> dctCTD = null;
                 if (_dctConvertToDsp.ContainsKey(symbolkey))
@@ -663,7 +663,7 @@ namespace TCoreQuoteService
                 string result;
                 int decimalPlace = -1;
 
-                //Deicmal位数
+                //Decimal位数
                 TCoreAPI.Util.InstrumentInfo info = TCoreAPI.Util.GetInstrumentInfo(symbolkey);
                 // The number of decimal places comes from the digits after the point in TickSize:
                 // "0.25" gives 2, and "1" gives 0.
@@ -688,7 +688,7 @@ namespace TCoreQuoteService
                 {
                     // If a divisor is already known for this symbol, the fast path needs only the
                     // reader lock.
-                    _coverterLock_.AcquireReaderLock(Timeout.Infinite);
+                    _converterLock_.AcquireReaderLock(Timeout.Infinite);
                     if (_convertDict_.ContainsKey(symbolkey))
                     {
                         result = (Normalize((decimal)lng / _convertDict_[symbolkey])).ToString("f" + decimalPlace.ToString());
@@ -698,14 +698,14 @@ namespace TCoreQuoteService
                 }
                 finally
                 {
-                    _coverterLock_.ReleaseReaderLock();
+                    _converterLock_.ReleaseReaderLock();
                 }
                 // The reader lock is released before the writer lock is taken, so another thread
                 // can add the same symbol in between; the write below then stores the same
                 // divisor again.
                 try
                 {
-                    _coverterLock_.AcquireWriterLock(Timeout.Infinite);
+                    _converterLock_.AcquireWriterLock(Timeout.Infinite);
 
                     bool flag = false;
                     // A numerator or denominator greater than 1 marks a fractional price format.
@@ -748,7 +748,7 @@ namespace TCoreQuoteService
                 }
                 finally
                 {
-                    _coverterLock_.ReleaseWriterLock();
+                    _converterLock_.ReleaseWriterLock();
                 }
             }
             catch (Exception ex)

@@ -147,9 +147,9 @@ namespace TCoreQuoteService
 
                 var fDeposit = GetDecimalFromJObject(jobj3, "dep");
                 var fDeliveryOrderCount = GetLongFromJObject(jobj3, "uct");
-                var fDeliveryVolumne = GetLongFromJObject(jobj3, "ucv");
+                var fDeliveryVolume = GetLongFromJObject(jobj3, "ucv");
                 var strCountryCode = GetStringFromJObject(jobj3, "cp");
-                var fTradeColumePercent = GetDecimalFromJObject(jobj3, "tmp");
+                var fTradeVolumePercent = GetDecimalFromJObject(jobj3, "tmp");
 
                 var strUnderlyingSymbol = GetStringFromJObject(jobj3, "us");
                 var strUnderlyingFuture = GetStringFromJObject(jobj3, "uf");

@@ -97,7 +97,7 @@ namespace TCoreQuoteService
                 {
                     // A timeout of -1 waits without limit. The return inside still releases the
                     // lock through finally.
-                    _coverterLock_.AcquireReaderLock(-1);
+                    _converterLock_.AcquireReaderLock(-1);
                     if (_convertDict_.ContainsKey(symbolkey))
                     {
                         // Formatting with "f" and iv pads or rounds to exactly iv places, so the
@@ -109,7 +109,7 @@ namespace TCoreQuoteService
                 }
                 finally
                 {
-                    _coverterLock_.ReleaseReaderLock();
+                    _converterLock_.ReleaseReaderLock();
                 }
                 try
                 {
@@ -117,7 +117,7 @@ namespace TCoreQuoteService
                     // ReaderWriterLock thread that holds a reader lock and then asks for the
                     // writer lock waits on itself. Another thread may store the factor in between;
                     // the write below then stores the same constant again.
-                    _coverterLock_.AcquireWriterLock(-1);
+                    _converterLock_.AcquireWriterLock(-1);
                     bool isItMultiple = false;
                     if (TCoreAPI.Util.GetInstrumentInfo(symbolkey).Numerator != null)
                     {
@@ -160,7 +160,7 @@ namespace TCoreQuoteService
                 }
                 finally
                 {
-                    _coverterLock_.ReleaseWriterLock();
+                    _converterLock_.ReleaseWriterLock();
                 }
             }
             catch (Exception ex)
@@ -472,7 +472,7 @@ namespace TCoreQuoteService
                     }
                 }
 
-                string changPercent = "0.00%";
+                string changePercent = "0.00%";
                 // A missing change or reference shows "0.00%", while a zero reference shows "-"
                 // instead of an infinite double result. Both values share one scale, so the ratio
                 // needs no conversion: change 150 over reference 10000 gives "1.50%".
@@ -480,11 +480,11 @@ namespace TCoreQuoteService
                 {
                     if (quote.ReferencePrice == 0)
                     {
-                        changPercent = "-";
+                        changePercent = "-";
                     }
                     else
                     {
-                        changPercent = string.Format("{0:0.00}%", (double)(quote.Change) / quote.ReferencePrice * 100);
+                        changePercent = string.Format("{0:0.00}%", (double)(quote.Change) / quote.ReferencePrice * 100);
                     }
 
                 }
@@ -494,7 +494,7 @@ namespace TCoreQuoteService
 
                 // This replaces the plain ChangeString set above with the arrow form.
                 quoteData.ChangeString = changeString;
-                quoteData.ChangePercentString = changPercent;
+                quoteData.ChangePercentString = changePercent;
 
 
 

@@ -115,11 +115,11 @@ namespace TCoreQuoteService
 
         #endregion Const & Static
 
-        #region Fileds
+        #region Fields
       
         private Action serviceReady;
 
-        private bool isSymbolInfoServiceReayd;
+        private bool isSymbolInfoServiceReady;
 
         private readonly object serviceReadyEventLock = new object();
 
@@ -154,7 +154,7 @@ namespace TCoreQuoteService
 
         #endregion
 
-        #region Proerty
+        #region Property
 
         /// <summary>
         /// Handlers added after loading has finished are invoked at once, so a late subscriber
@@ -190,11 +190,11 @@ namespace TCoreQuoteService
         {
             get
             {
-                return isSymbolInfoServiceReayd;
+                return isSymbolInfoServiceReady;
             }
             set
             {
-                isSymbolInfoServiceReayd = value;
+                isSymbolInfoServiceReady = value;
             }
         }
 
@@ -213,7 +213,7 @@ namespace TCoreQuoteService
         {
             _logManager = ServiceLocator.Current.GetInstance<ICommonLogs>();
             _gobalSetting = ServiceLocator.Current.GetInstance<IGobalSetting>();
-            _dsFactor = ServiceLocator.Current.GetInstance<IDedicatedEventServiceFactory>();
+            _dsFactory = ServiceLocator.Current.GetInstance<IDedicatedEventServiceFactory>();
 
             _shortID = GetHashCode().ToString("X8");
             _quoteWorkSetID = "TCoreQuoteWorkSet." + _shortID;
@@ -221,15 +221,15 @@ namespace TCoreQuoteService
             _quoteHistoryWorkSetID = "TCoreQuoteHistoryWorkSet." + _shortID;
             _quoteHistoryStoreID = "TCoreQuoteHistoryStore." + _shortID;
 
-            _quoteStore = _dsFactor.CreateDedicatedEventService(_quoteStoreID, ProcessTask);
-            _quoteWorkSet = _dsFactor.CreateMassiveEventService(_quoteWorkSetID, _quoteStore);
-            _quoteHistoryStore = _dsFactor.CreateDedicatedEventService(_quoteHistoryStoreID, OnQuoteHistoryStoreTask);
-            _quoteHistoryWorkSet = _dsFactor.CreateMassiveEventService(_quoteHistoryWorkSetID, _quoteHistoryStore);
+            _quoteStore = _dsFactory.CreateDedicatedEventService(_quoteStoreID, ProcessTask);
+            _quoteWorkSet = _dsFactory.CreateMassiveEventService(_quoteWorkSetID, _quoteStore);
+            _quoteHistoryStore = _dsFactory.CreateDedicatedEventService(_quoteHistoryStoreID, OnQuoteHistoryStoreTask);
+            _quoteHistoryWorkSet = _dsFactory.CreateMassiveEventService(_quoteHistoryWorkSetID, _quoteHistoryStore);
 
-            _coverterLock_ = _coverterLock_ ?? new ReaderWriterLock();
+            _converterLock_ = _converterLock_ ?? new ReaderWriterLock();
             _convertDict_ = _convertDict_ ?? new Dictionary<string, decimal>();
-            _QuoteUpdateDicct_ = _QuoteUpdateDicct_ ?? new Dictionary<string, string>();
-            _GreeksUpdateDicct_ = _GreeksUpdateDicct_ ?? new Dictionary<string, string>();
+            _QuoteUpdateDict_ = _QuoteUpdateDict_ ?? new Dictionary<string, string>();
+            _GreeksUpdateDict_ = _GreeksUpdateDict_ ?? new Dictionary<string, string>();
 
             worker.Param = this;
             qUptWorker.Param = this;
@@ -259,7 +259,7 @@ namespace TCoreQuoteService
         /// <summary>
         /// The quote update worker's task: it hands the coalesced updates to the service's host.
         /// </summary>
-        private static void UpDateQuote(object param)
+        private static void UpdateQuote(object param)
         {
             DoQuoteUpdate((TCoreQuoteService)param);
         }
@@ -880,7 +880,7 @@ namespace TCoreQuoteService
         private static readonly string TCORE_COLUMNS_SPLIT_CHAR = @"=@";
         private static readonly string TCORE_SYMBOL_SPLIT_CHAR = @";";
 
-        private const string PERMENENTDATA_FILE_NAME = "I4Framework.PermanentData.xml";
+        private const string PERMANENTDATA_FILE_NAME = "I4Framework.PermanentData.xml";
       
         private const string APPINFO_FILE_NAME = "AppInfo.xml";
        
@@ -911,15 +911,15 @@ namespace TCoreQuoteService
         private static int _connectType_ = 0;
 
         //啟用倍率換算機制
-        private static System.Threading.ReaderWriterLock _coverterLock_ = null;
+        private static System.Threading.ReaderWriterLock _converterLock_ = null;
         private static System.Collections.Generic.Dictionary<string, decimal> _convertDict_ = null;
 
         // 商品DataWorkSet
        //委買委賣代碼表
         private static TCQuoteWrapperAPILib.DataParameters dataParam = new DataParameters();
 
-        private static Dictionary<string, string> _QuoteUpdateDicct_ = null;
-        private static Dictionary<string, string> _GreeksUpdateDicct_ = null;
+        private static Dictionary<string, string> _QuoteUpdateDict_ = null;
+        private static Dictionary<string, string> _GreeksUpdateDict_ = null;
 
         // =================================================================== Quote Time & Saleable ========================================================
         private static ConcurrentQueue<QueueObject> SubUnsubQueue = new ConcurrentQueue<QueueObject>();
@@ -927,7 +927,7 @@ namespace TCoreQuoteService
         // =================================================================== END Quote Time & Saleable ========================================================
 
 
-        private static QuoteUpdateWorker qUptWorker = new QuoteUpdateWorker((object param) => { UpDateQuote(param); });
+        private static QuoteUpdateWorker qUptWorker = new QuoteUpdateWorker((object param) => { UpdateQuote(param); });
         private static ConcurrentQueue<string> grkUptQueue = new ConcurrentQueue<string>();
         private static Dictionary<string, object> grkUptToObj = new Dictionary<string, object>();
         //緩存訊息佇列
@@ -989,9 +989,9 @@ namespace TCoreQuoteService
         private string _quoteHistoryStoreID = null;
         
         /// <summary>
-        /// service factoy
+        /// service factory
         /// </summary>
-        private IDedicatedEventServiceFactory _dsFactor = null;
+        private IDedicatedEventServiceFactory _dsFactory = null;
         private IMassiveEventService _quoteWorkSet = null;
         private IMassiveEventService _quoteHistoryWorkSet = null;
         private IDedicatedEventService _quoteStore = null;
