@@ -11,7 +11,7 @@ namespace TCoreQuoteService
     /// <summary>
     /// msgCode: 0 => Disconnect, msgCode: 1 => Connect, msgCode: 5 => Login Success
     /// </summary>
-    public partial class TCoreQuoteService : Puzzle.Predefine.Interfaces.Services.Quote.ISymbolInfoService, Puzzle.Predefine.Interfaces.Services.Quote.IQuoteService
+    public partial class TCoreQuoteService : ISymbolInfoService, IQuoteService
     {
         /// <summary>
         /// 即時資料處理: the quote store's task. User-defined data raises OnUserDefineData, and a

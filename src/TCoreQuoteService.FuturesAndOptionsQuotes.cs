@@ -17,7 +17,7 @@ namespace TCoreQuoteService
     {
         #region 靜態工具方法
 
-        protected QuoteData GetFuturesQuote(TCQuoteWrapperAPILib.QuoteDataFuture quote, int symbolType)
+        protected QuoteData GetFuturesQuote(QuoteDataFuture quote, int symbolType)
         {
             QuoteData qd = new QuoteData(quote.Symbol, SymbolType.Futures);
             try
@@ -444,7 +444,7 @@ namespace TCoreQuoteService
         /// returned and mutated on every update. The first sighting builds the record and stores it
         /// before filling prices. Later updates pass strModified on to UpdateOptionQuote.
         /// </summary>
-        protected QuoteData GetOptionsQuote(TCQuoteWrapperAPILib.QuoteDataOption quote, string strModified)
+        protected QuoteData GetOptionsQuote(QuoteDataOption quote, string strModified)
         {
             QuoteData qd = null;
 
@@ -590,7 +590,7 @@ namespace TCoreQuoteService
         /// price, into the cached QuoteData: every field when bUpdAll is true, otherwise only the
         /// names that strModified marks with the "T" prefix ("T:Name;"), as in UpdateGreeksQuote.
         /// </summary>
-        protected void UpdateOptionQuote(TCQuoteWrapperAPILib.QuoteDataOption quote, QuoteData qd, string strModified, bool bUpdAll = false)
+        protected void UpdateOptionQuote(QuoteDataOption quote, QuoteData qd, string strModified, bool bUpdAll = false)
         {
             List<string> modifiedList = null;
             if (bUpdAll == true)

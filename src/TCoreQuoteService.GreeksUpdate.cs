@@ -382,11 +382,11 @@ namespace TCoreQuoteService
 
                                 }
                             }
-                            catch (System.Exception ex)
+                            catch (Exception ex)
                             {
                                 // If the instrument lookup throws, precision stays at -1 and the
                                 // string from GreeksConvertToDisplay is shown unchanged.
-                                _logManager.Error($"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}");
+                                _logManager.Error($"{ex.Message}{Environment.NewLine}{ex.StackTrace}");
                             }
 
 
@@ -855,7 +855,7 @@ namespace TCoreQuoteService
                 }
                 catch (Exception ex)
                 {
-                    _logManager.Error($"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}");
+                    _logManager.Error($"{ex.Message}{Environment.NewLine}{ex.StackTrace}");
                 }
 
                 // For example, "25.30%" against "24.10%" gives ▲1.20. The percent is 1.20 / 24.10
@@ -899,7 +899,7 @@ namespace TCoreQuoteService
                 }
                 catch (Exception ex)
                 {
-                    _logManager.Error($"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}");
+                    _logManager.Error($"{ex.Message}{Environment.NewLine}{ex.StackTrace}");
                 }
                 decimal decTemp = decNewIV - decPreIV;
                 if (decTemp < 0)

@@ -18,7 +18,7 @@ namespace TCoreQuoteService
         /// "Symbol,StartTime,EndTime", or "Symbol,PiecewiseKey,EndTime" when a piecewise key is
         /// given, so StartTime is ignored in that case.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.MinKData GetMinKData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public MinKData GetMinKData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -51,7 +51,7 @@ namespace TCoreQuoteService
 
                         tmpMinK.GetItem(Index, item);
 
-                        Puzzle.Predefine.Domains.Services.Quote.MinKData tmp = new Puzzle.Predefine.Domains.Services.Quote.MinKData(
+                        MinKData tmp = new MinKData(
                                                                                     tmpMinK.Symbol,
                                                                                     item.Close,
                                                                                     item.Date,
@@ -106,9 +106,9 @@ namespace TCoreQuoteService
         /// dequeue fails. The caller owns the item until it passes it to
         /// ReleaseTechanicalAnalysisItem.
         /// </summary>
-        public TCQuoteWrapperAPILib.TechanicalAnalysisItem GetTechanicalAnalysisItem() 
+        public TechanicalAnalysisItem GetTechanicalAnalysisItem() 
         {
-            TCQuoteWrapperAPILib.TechanicalAnalysisItem item = null;
+            TechanicalAnalysisItem item = null;
 
             // The lock makes the IsEmpty check and the dequeue one step, as seen by this method
             // and the release method.
@@ -116,11 +116,11 @@ namespace TCoreQuoteService
             {
                 if (queueTechanicalAnalysisItem.IsEmpty == true)
                 {//Pool 沒有了，New 一個
-                    item = new TCQuoteWrapperAPILib.TechanicalAnalysisItem();
+                    item = new TechanicalAnalysisItem();
                 }
                 else
                 { //Pool 裡面要有東西
-                    TCQuoteWrapperAPILib.TechanicalAnalysisItem i;
+                    TechanicalAnalysisItem i;
 
                     // TryDequeue can still fail if another thread dequeued without taking this
                     // lock, so a new item is created in that case too.
@@ -130,7 +130,7 @@ namespace TCoreQuoteService
                     }
                     else
                     {
-                        item = new TCQuoteWrapperAPILib.TechanicalAnalysisItem();
+                        item = new TechanicalAnalysisItem();
                     }
                 }
             }
@@ -143,7 +143,7 @@ namespace TCoreQuoteService
         /// overwrite it through GetItem before using it. The same item must not be released twice,
         /// or two callers would later share it.
         /// </summary>
-        public void ReleaseTechanicalAnalysisItem(TCQuoteWrapperAPILib.TechanicalAnalysisItem item)
+        public void ReleaseTechanicalAnalysisItem(TechanicalAnalysisItem item)
         {
             lock (queueTechanicalAnalysisItem)
             {
@@ -157,7 +157,7 @@ namespace TCoreQuoteService
         /// Same as GetMinKData, but for day bars. There is no piecewise key here; the key is always
         /// "Symbol,StartTime,EndTime".
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.DayKData GetDayKData(string Symbol, int StartTime, int EndTime, int Index)
+        public DayKData GetDayKData(string Symbol, int StartTime, int EndTime, int Index)
         {
             try
             {
@@ -171,7 +171,7 @@ namespace TCoreQuoteService
 
                         tmpDayK.GetItem(Index, item);
 
-                        Puzzle.Predefine.Domains.Services.Quote.DayKData tmp = new Puzzle.Predefine.Domains.Services.Quote.DayKData(
+                        DayKData tmp = new DayKData(
                                                                                 tmpDayK.Symbol,
                                                                                 item.Close,
                                                                                 item.Date,
@@ -215,7 +215,7 @@ namespace TCoreQuoteService
         /// Returns implied volatility for one day bar, or null on a cache miss or error. The key is
         /// always "Symbol,StartTime,EndTime".
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.VolData GetDayIvData(string Symbol, int StartTime, int EndTime, int Index)
+        public VolData GetDayIvData(string Symbol, int StartTime, int EndTime, int Index)
         {
             try
             {
@@ -250,7 +250,7 @@ namespace TCoreQuoteService
                         result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / (new decimal(10000000000)) * 100, frac_IV));
 
 
-                        Puzzle.Predefine.Domains.Services.Quote.VolData tmp = new Puzzle.Predefine.Domains.Services.Quote.VolData();
+                        VolData tmp = new VolData();
                         tmp.CloseString = this.TCoreConvertToDisplay(tmpMinIv.Symbol, item.Close);
                         tmp.Symbol = tmpMinIv.Symbol;
                         tmp.Close = item.Close;
@@ -285,7 +285,7 @@ namespace TCoreQuoteService
         /// Returns the put/call volume and open-interest ratios for one day bar, or null on a cache
         /// miss or error.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.VolData GetDayPCRatioData(string Symbol, int StartTime, int EndTime, int Index)
+        public VolData GetDayPCRatioData(string Symbol, int StartTime, int EndTime, int Index)
         {
             try
             {
@@ -345,7 +345,7 @@ namespace TCoreQuoteService
                         }
 
 
-                        Puzzle.Predefine.Domains.Services.Quote.VolData tmp = new Puzzle.Predefine.Domains.Services.Quote.VolData();
+                        VolData tmp = new VolData();
                         tmp.CloseString = this.TCoreConvertToDisplay(tmpMinPCRatio.Symbol, item.Close);
                         tmp.Symbol = tmpMinPCRatio.Symbol;
                         tmp.Close = item.Close;
@@ -384,7 +384,7 @@ namespace TCoreQuoteService
         /// Returns IV, call and put D values and call/put skew for one minute bar, or null on a
         /// cache miss or error. The key uses the same piecewise rule as GetMinKData.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.VolData GetMinGreeksData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public VolData GetMinGreeksData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -438,7 +438,7 @@ namespace TCoreQuoteService
                         string result_PutDString = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / (new decimal(10000000000)) * 100, frac_IV));
 
 
-                        Puzzle.Predefine.Domains.Services.Quote.VolData tmp = new Puzzle.Predefine.Domains.Services.Quote.VolData();
+                        VolData tmp = new VolData();
                         tmp.CloseString = this.TCoreConvertToDisplay(tmpMinGreeks.Symbol, item.Close);
                         tmp.Symbol = tmpMinGreeks.Symbol;
                         tmp.Close = item.Close;
@@ -489,7 +489,7 @@ namespace TCoreQuoteService
         /// <summary>
         /// Same as GetDayIvData, but for minute bars, with the optional piecewise key.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.VolData GetMinIvData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public VolData GetMinIvData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -524,7 +524,7 @@ namespace TCoreQuoteService
                         result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / (new decimal(10000000000)) * 100, frac_IV));
 
 
-                        Puzzle.Predefine.Domains.Services.Quote.VolData tmp = new Puzzle.Predefine.Domains.Services.Quote.VolData();
+                        VolData tmp = new VolData();
                         tmp.CloseString = this.TCoreConvertToDisplay(tmpMinIv.Symbol, item.Close);
                         tmp.Symbol = tmpMinIv.Symbol;
                         tmp.Close = item.Close;
@@ -559,7 +559,7 @@ namespace TCoreQuoteService
         /// Same as GetDayPCRatioData, but for minute bars, with the optional piecewise key. Only
         /// CallVol is checked for the sentinel.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.VolData GetMinPCRatioData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public VolData GetMinPCRatioData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -620,7 +620,7 @@ namespace TCoreQuoteService
                         }
 
 
-                        Puzzle.Predefine.Domains.Services.Quote.VolData tmp = new Puzzle.Predefine.Domains.Services.Quote.VolData();
+                        VolData tmp = new VolData();
                         tmp.CloseString = this.TCoreConvertToDisplay(tmpMinPCRatio.Symbol, item.Close);
                         tmp.Symbol = tmpMinPCRatio.Symbol;
                         tmp.Close = item.Close;
@@ -661,7 +661,7 @@ namespace TCoreQuoteService
         /// miss or error. Unlike the bar methods, it uses the time-and-sales item pool and must
         /// release the item to that pool.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.SecGreeksData Get1SecGreeksData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public SecGreeksData Get1SecGreeksData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -687,7 +687,7 @@ namespace TCoreQuoteService
 
                         tmpSecGreeks.GetItem(Index, item);
 
-                        Puzzle.Predefine.Domains.Services.Quote.SecGreeksData result;
+                        SecGreeksData result;
 
                         var IvValue = item.GetItemValue("Volatility");
                         var CallDValue = item.GetItemValue("Calld");
@@ -697,7 +697,7 @@ namespace TCoreQuoteService
                         string result_CallD_String = (CallDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)CallDValue / (new decimal(10000000000)) * 100, frac_IV));
                         string result_PutD_String = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / (new decimal(10000000000)) * 100, frac_IV));
 
-                        result = new Puzzle.Predefine.Domains.Services.Quote.SecGreeksData();
+                        result = new SecGreeksData();
 
                         // Date and time are read from the "TradingDay" and "TradingHours" values
                         // and cast to int.
@@ -749,7 +749,7 @@ namespace TCoreQuoteService
         /// <summary>
         /// Same as Get1SecGreeksData, but fills only the volatility fields.
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.SecGreeksData Get1SecIvData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
+        public SecGreeksData Get1SecIvData(string Symbol, int StartTime, int EndTime, int Index, string PiecewiseKey = "")
         {
             try
             {
@@ -775,13 +775,13 @@ namespace TCoreQuoteService
 
                         tmpSecIv.GetItem(Index, item);
 
-                        Puzzle.Predefine.Domains.Services.Quote.SecGreeksData result;
+                        SecGreeksData result;
 
                         var IvValue = item.GetItemValue("Volatility");
 
                         string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / (new decimal(10000000000)) * 100, frac_IV));
 
-                        result = new Puzzle.Predefine.Domains.Services.Quote.SecGreeksData();
+                        result = new SecGreeksData();
 
                         result.Date = (int)item.GetItemValue("TradingDay");
                         result.Time = (int)item.GetItemValue("TradingHours");
@@ -815,7 +815,7 @@ namespace TCoreQuoteService
         /// Returns one cached history tick with formatted volatility, D value, CPIV and TV fields,
         /// or null on a cache miss or error. The key is always "Symbol,StartTime,EndTime".
         /// </summary>
-        public Puzzle.Predefine.Domains.Services.Quote.HistoryTickData GetHistoryTickData(string Symbol, int StartTime, int EndTime, int Index)
+        public HistoryTickData GetHistoryTickData(string Symbol, int StartTime, int EndTime, int Index)
         {
             try
             {
@@ -835,7 +835,7 @@ namespace TCoreQuoteService
                         item.Date = (int)item.GetItemValue("TradingDay");
                         item.FilledTime = (int)item.GetItemValue("TradingHours");
 
-                        Puzzle.Predefine.Domains.Services.Quote.HistoryTickData tmp_HistoryTickData = new Puzzle.Predefine.Domains.Services.Quote.HistoryTickData();
+                        HistoryTickData tmp_HistoryTickData = new HistoryTickData();
                         tmp_HistoryTickData.Symbol = tmpHistoryTickData.Symbol;
                         tmp_HistoryTickData.Date = item.Date;
                         tmp_HistoryTickData.ItemIndex = item.ItemIndex;

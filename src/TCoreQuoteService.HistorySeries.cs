@@ -653,9 +653,9 @@ namespace TCoreQuoteService
         /// Only stocks on the exchange coded "SSE" trade in lots of 100. Every other exchange and
         /// symbol type gets 1, and symbol is not consulted.
         /// </summary>
-        protected int GetRoundLots(string exchange, Puzzle.Predefine.Domains.Services.Quote.SymbolType symbolType, string symbol)
+        protected int GetRoundLots(string exchange, SymbolType symbolType, string symbol)
         {
-            if (symbolType.Equals(Puzzle.Predefine.Domains.Services.Quote.SymbolType.Stock) && "SSE".Equals(exchange))
+            if (symbolType.Equals(SymbolType.Stock) && "SSE".Equals(exchange))
                 return 100;
             else
                 return 1;
@@ -705,7 +705,7 @@ namespace TCoreQuoteService
                 // Any failure, including an Index the cached series cannot serve, is only logged.
                 // The caller then gets null, the same as for a symbol and range that is not
                 // cached.
-                _logManager.Error(e.Message + System.Environment.NewLine + e.StackTrace
+                _logManager.Error(e.Message + Environment.NewLine + e.StackTrace
                 );
             }
             return null;
@@ -737,7 +737,7 @@ namespace TCoreQuoteService
             }
             catch (Exception e)
             {
-                _logManager.Error(e.Message + System.Environment.NewLine + e.StackTrace
+                _logManager.Error(e.Message + Environment.NewLine + e.StackTrace
                  );
             }
             return null;
@@ -807,7 +807,7 @@ namespace TCoreQuoteService
             }
             catch (Exception e)
             {
-                _logManager.Error(e.Message + System.Environment.NewLine + e.StackTrace
+                _logManager.Error(e.Message + Environment.NewLine + e.StackTrace
                  );
             }
             return null;

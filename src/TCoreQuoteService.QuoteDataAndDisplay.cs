@@ -9,6 +9,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
 {
@@ -20,7 +21,7 @@ namespace TCoreQuoteService
         /// start/end time) to a work set, so consumers must read the batch back from the matching
         /// dictionary using the same key format.
         /// </summary>
-        protected void QuoteAPI_OnQuoteData(System.Int32 symbolType, int dataType, object quoteData)
+        protected void QuoteAPI_OnQuoteData(int symbolType, int dataType, object quoteData)
         {
             // Any exception, including a failed cast of quoteData or a malformed JSON field, is
             // logged and swallowed here so the callback never throws back into the quote
@@ -31,7 +32,7 @@ namespace TCoreQuoteService
                 // runs independently of the history branches.
                 if (dataType == 900) // snapshot
                 {
-                    object jsonObject = JsonConvert.DeserializeObject(((TCQuoteWrapperAPILib.GeneralData)quoteData).GetItemString(0, 0));
+                    object jsonObject = JsonConvert.DeserializeObject(((GeneralData)quoteData).GetItemString(0, 0));
                     if (jsonObject != null)
                     {
                         JArray jsonInfos = jsonObject as JArray;
@@ -154,11 +155,11 @@ namespace TCoreQuoteService
                     }
                 }
 
-                if (dataType == (int)TCQuoteWrapperAPILib.ApiParam.EF_SecKLine) // 1SEC
+                if (dataType == (int)ApiParam.EF_SecKLine) // 1SEC
                 {
                     if (this.On1SecData != null)
                     {
-                        TCQuoteWrapperAPILib.TimeAndSales data = (TCQuoteWrapperAPILib.TimeAndSales)quoteData;
+                        TimeAndSales data = (TimeAndSales)quoteData;
 
                         // Field 1 of the key column holds an optional piecewise key that
                         // identifies one segment of a request split into parts.
@@ -215,7 +216,7 @@ namespace TCoreQuoteService
                     // piecewise key.
                     if (OnMatchListData != null)
                     {
-                        TCQuoteWrapperAPILib.TimeAndSales data = (TCQuoteWrapperAPILib.TimeAndSales)quoteData;
+                        TimeAndSales data = (TimeAndSales)quoteData;
                         lock (dict_matchListData)
                         {
                             dict_matchListData[data.Symbol + "," + data.StartTime.ToString() + "," + data.EndTime.ToString()] = data;
@@ -247,7 +248,7 @@ namespace TCoreQuoteService
                 {
                     if (this.OnPriceListData != null)
                     {
-                        TCQuoteWrapperAPILib.PriceByVolume data = (TCQuoteWrapperAPILib.PriceByVolume)quoteData;
+                        PriceByVolume data = (PriceByVolume)quoteData;
                         lock (dict_priceListData)
                         {
                             dict_priceListData[data.Symbol + "," + data.StartTime.ToString() + "," + data.EndTime.ToString()] = data;
@@ -279,7 +280,7 @@ namespace TCoreQuoteService
                 {
                     if (this.OnMinKData != null)
                     {
-                        TCQuoteWrapperAPILib.TechanicalAnalysis data = (TCQuoteWrapperAPILib.TechanicalAnalysis)quoteData;
+                        TechanicalAnalysis data = (TechanicalAnalysis)quoteData;
                         string iKey = data.GetItemData((int)TCQuoteWrapperAPILib.eTCE_TechnicalDataField.tceTech_MinK_Key, 1);
                         lock (dict_minK)
                         {
@@ -323,7 +324,7 @@ namespace TCoreQuoteService
                 {
                     if (this.OnDayKData != null)
                     {
-                        TCQuoteWrapperAPILib.TechanicalAnalysis data = (TCQuoteWrapperAPILib.TechanicalAnalysis)quoteData;
+                        TechanicalAnalysis data = (TechanicalAnalysis)quoteData;
                         lock (dict_dayK)
                         {
                             dict_dayK[data.Symbol + "," + data.StartTime.ToString() + "," + data.EndTime.ToString()] = data;
@@ -353,7 +354,7 @@ namespace TCoreQuoteService
                 }
                 else if (dataType == (int)eTC_DataType.tcdtMinVol) // minVol
                 {
-                    TCQuoteWrapperAPILib.TechanicalAnalysis data = (TCQuoteWrapperAPILib.TechanicalAnalysis)quoteData;
+                    TechanicalAnalysis data = (TechanicalAnalysis)quoteData;
                     string iKey = data.GetItemData((int)TCQuoteWrapperAPILib.eTCE_TechnicalDataField.tceTech_MinK_Key, 1);
                     // Field 2 of the key column selects the series. When it is empty, intGreeks
                     // stays 0 and the batch goes to the greeks cache. A non-numeric value makes
@@ -440,7 +441,7 @@ namespace TCoreQuoteService
                 }
                 else if (dataType == (int)eTC_DataType.tcdtMinVolT) // minVolT
                 {
-                    TCQuoteWrapperAPILib.TimeAndSales data = (TCQuoteWrapperAPILib.TimeAndSales)quoteData;
+                    TimeAndSales data = (TimeAndSales)quoteData;
                     lock (dict_HistoryTickData)
                     {
                         dict_HistoryTickData[data.Symbol + "," + data.StartTime.ToString() + "," + data.EndTime.ToString()] = data;
@@ -469,7 +470,7 @@ namespace TCoreQuoteService
                 }
                 else if (dataType == (int)eTC_DataType.tcdtTechAnalysisDayVol) // dayVol
                 {
-                    TCQuoteWrapperAPILib.TechanicalAnalysis data = (TCQuoteWrapperAPILib.TechanicalAnalysis)quoteData;
+                    TechanicalAnalysis data = (TechanicalAnalysis)quoteData;
                     // The day series reads its key and selector from the DayK key field, not the
                     // MinK one.
                     string iKey = data.GetItemData((int)TCQuoteWrapperAPILib.eTCE_TechnicalDataField.tceTech_DayK_Key, 1);
@@ -541,7 +542,7 @@ namespace TCoreQuoteService
                 }
                 else if (dataType == (int)eTC_DataType.tcdtOLGreeksSec) // secGreeks
                 {
-                    TCQuoteWrapperAPILib.TimeAndSales data = (TCQuoteWrapperAPILib.TimeAndSales)quoteData;
+                    TimeAndSales data = (TimeAndSales)quoteData;
                     string iKey = data.GetItemData((int)TCQuoteWrapperAPILib.eTCE_1SecDataField.tce1Key, 1);
                     string extGreeks = data.GetItemData((int)TCQuoteWrapperAPILib.eTCE_1SecDataField.tce1Key, 2);
                     int intGreeks = 0;

@@ -3,6 +3,7 @@ using Puzzle.Predefine.Enum.Services.Quote;
 using Puzzle.Predefine.Interfaces.Services.Quote;
 using System;
 using System.Threading;
+using Puzzle.Predefine.Utilities;
 using TCQuoteWrapperAPILib;
 
 namespace TCoreQuoteService
@@ -28,7 +29,7 @@ namespace TCoreQuoteService
                     _qO.EndTime = EndTime;
 
                     // An empty key adds no ExtParam, which leaves it at the QueueObject default.
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         _qO.ExtParam = "PiecewiseKey=" + PiecewiseKey;
                     }
@@ -51,7 +52,7 @@ namespace TCoreQuoteService
                     // The cached minute greeks are dropped only when a PiecewiseKey is given. The
                     // cache key is "Symbol,PiecewiseKey,EndTime", e.g. "ABC,k1,1330". Without a
                     // key, this unsubscribe leaves any cached entry in place.
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         // The dictionary is locked because other threads may read or write it.
                         lock (dict_minGreeks)
@@ -103,7 +104,7 @@ namespace TCoreQuoteService
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
                     _qO.ExtParam = "ExtendGreeks=1;";
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         _qO.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
@@ -123,7 +124,7 @@ namespace TCoreQuoteService
 
                     // This removal uses the same key format against the IV cache. It is skipped
                     // when no PiecewiseKey is given.
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         lock (dict_minIv)
                         {
@@ -169,7 +170,7 @@ namespace TCoreQuoteService
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
                     _qO.ExtParam = "ExtendGreeks=2;";
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         _qO.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
@@ -187,7 +188,7 @@ namespace TCoreQuoteService
                         }
                     }
 
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         lock (dict_minPCRatio)
                         {
@@ -810,7 +811,7 @@ namespace TCoreQuoteService
         /// API's numeric flag, and any unmapped value falls back to 700 (All).
         /// </summary>
         public void RemoveHistoryCache(
-            Puzzle.Predefine.Enum.Services.Quote.HistoryType enumType,
+            HistoryType enumType,
             string strSymbol)
         {
             // 700 is also DataType for one-second bars in Sub1Sec, and here it stands for clearing
@@ -819,22 +820,22 @@ namespace TCoreQuoteService
 
             switch (enumType)
             {
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.All:
+                case HistoryType.All:
                     _timeFlag = 700;
                     break;
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.Minute1:
+                case HistoryType.Minute1:
                     _timeFlag = 20;
                     break;
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.Day1:
+                case HistoryType.Day1:
                     _timeFlag = 2;
                     break;
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.Month1:
+                case HistoryType.Month1:
                     _timeFlag = 4;
                     break;
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.OptionMinute1:
+                case HistoryType.OptionMinute1:
                     _timeFlag = 5;
                     break;
-                case Puzzle.Predefine.Enum.Services.Quote.HistoryType.OptionSettlement1:
+                case HistoryType.OptionSettlement1:
                     _timeFlag = 9;
                     break;
             }
@@ -868,7 +869,7 @@ namespace TCoreQuoteService
                     _qO.Symbol = Symbol;
                     _qO.StartTime = StartTime;
                     _qO.EndTime = EndTime;
-                    if (!Puzzle.Predefine.Utilities.Utility.IsNullOrEmpty(PiecewiseKey))
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
                         _qO.ExtParam = "PiecewiseKey=" + PiecewiseKey;
                     }

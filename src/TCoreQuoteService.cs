@@ -903,7 +903,7 @@ namespace TCoreQuoteService
         private const string GET_DISPLAY_WEB_URL = "DISPLAYWEBURL";   //官網連結顯示名稱
 
         //預載要連接的報價主機
-        private static TCQuoteWrapperAPILib.TCQuoteAPIEx _quoteApi = null;
+        private static TCQuoteAPIEx _quoteApi = null;
 
         //啟用連接絕對成功機制
         private static bool _isConnected = false;
@@ -911,12 +911,12 @@ namespace TCoreQuoteService
         private static int _connectType_ = 0;
 
         //啟用倍率換算機制
-        private static System.Threading.ReaderWriterLock _converterLock_ = null;
-        private static System.Collections.Generic.Dictionary<string, decimal> _convertDict_ = null;
+        private static ReaderWriterLock _converterLock_ = null;
+        private static Dictionary<string, decimal> _convertDict_ = null;
 
         // 商品DataWorkSet
        //委買委賣代碼表
-        private static TCQuoteWrapperAPILib.DataParameters dataParam = new DataParameters();
+        private static DataParameters dataParam = new DataParameters();
 
         private static Dictionary<string, string> _QuoteUpdateDict_ = null;
         private static Dictionary<string, string> _GreeksUpdateDict_ = null;
