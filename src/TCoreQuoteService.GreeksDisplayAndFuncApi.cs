@@ -121,10 +121,9 @@ namespace TCoreQuoteService
             {
                 return "";
             }
-            long temp = 0;
             // TryParse uses the current culture and rejects decimals and out-of-range text. Those
             // inputs fall through to the empty result.
-            if (long.TryParse(val, out temp))
+            if (long.TryParse(val, out long temp))
             {
                 if (temp == long.MinValue)
                 {
@@ -560,16 +559,14 @@ namespace TCoreQuoteService
                 // reconnecting.
                 if (_quoteApi != null)
                 {
-                    {
-                        QueueObject temp = default(QueueObject);
-                        // DataType 7 marks a user-defined subscription. SubUnsubType 1 is
-                        // subscribe and 2 is unsubscribe; the Worker reads both fields.
-                        temp.DataType = (int)ApiParam.EF_Greeks1MRawQry;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                        temp.Symbol = Symbol;
-                        temp.ExtParam = ExtParam;
-                        SubUnsubQueue.Enqueue(temp);
-                    }
+                    QueueObject q = new QueueObject();
+                    // DataType 7 marks a user-defined subscription. SubUnsubType 1 is
+                    // subscribe and 2 is unsubscribe; the Worker reads both fields.
+                    q.DataType = (int)ApiParam.EF_Greeks1MRawQry;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.ExtParam = ExtParam;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         // The worker is created lazily on the first request and resumed on later
@@ -604,16 +601,14 @@ namespace TCoreQuoteService
 
                 if (_quoteApi != null)
                 {
-                    {
-                        QueueObject temp = default(QueueObject);
-                        // Same DataType 7 entry as SubUserDefine, with SubUnsubType 2 for
-                        // unsubscribe.
-                        temp.DataType = (int)ApiParam.EF_Greeks1MRawQry;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                        temp.Symbol = Symbol;
-                        temp.ExtParam = ExtParam;
-                        SubUnsubQueue.Enqueue(temp);
-                    }
+                    QueueObject q = new QueueObject();
+                    // Same DataType 7 entry as SubUserDefine, with SubUnsubType 2 for
+                    // unsubscribe.
+                    q.DataType = (int)ApiParam.EF_Greeks1MRawQry;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.ExtParam = ExtParam;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -648,18 +643,16 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    {
-                        QueueObject temp = default(QueueObject);
-                        // DataType 10 requests history ticks for the StartTime to EndTime window.
-                        // GreeksType is passed on to the worker unchanged.
-                        temp.DataType = (int)ApiParam.EF_HistoryTickData;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                        temp.Symbol = Symbol;
-                        temp.StartTime = StartTime;
-                        temp.EndTime = EndTime;
-                        temp.GreeksType = strGreeksType;
-                        SubUnsubQueue.Enqueue(temp);
-                    }
+                    QueueObject q = new QueueObject();
+                    // DataType 10 requests history ticks for the StartTime to EndTime window.
+                    // GreeksType is passed on to the worker unchanged.
+                    q.DataType = (int)ApiParam.EF_HistoryTickData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.GreeksType = strGreeksType;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -692,18 +685,16 @@ namespace TCoreQuoteService
 
                 if (_quoteApi != null)
                 {
-                    {
-                        QueueObject temp = default(QueueObject);
-                        // Mirrors SubHistoryTick with SubUnsubType 2. The time window and
-                        // GreeksType should match the subscribe call.
-                        temp.DataType = (int)ApiParam.EF_HistoryTickData;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                        temp.Symbol = Symbol;
-                        temp.StartTime = StartTime;
-                        temp.EndTime = EndTime;
-                        temp.GreeksType = strGreeksType;
-                        SubUnsubQueue.Enqueue(temp);
-                    }
+                    QueueObject q = new QueueObject();
+                    // Mirrors SubHistoryTick with SubUnsubType 2. The time window and
+                    // GreeksType should match the subscribe call.
+                    q.DataType = (int)ApiParam.EF_HistoryTickData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.GreeksType = strGreeksType;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -745,22 +736,20 @@ namespace TCoreQuoteService
 
                 if (_quoteApi != null)
                 {
+                    QueueObject q = new QueueObject();
+                    // DataType 9 is shared by the minute-greeks, IV and PC-ratio requests. The
+                    // ExtendGreeks value in ExtParam, 0, 1 or 2, tells them apart.
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=0;";
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        QueueObject temp = default(QueueObject);
-                        // DataType 9 is shared by the minute-greeks, IV and PC-ratio requests. The
-                        // ExtendGreeks value in ExtParam, 0, 1 or 2, tells them apart.
-                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                        temp.Symbol = Symbol;
-                        temp.StartTime = StartTime;
-                        temp.EndTime = EndTime;
-                        temp.ExtParam = "ExtendGreeks=0;";
-                        if (!Utility.IsNullOrEmpty(PiecewiseKey))
-                        {
-                            temp.ExtParam += "PiecewiseKey=" + PiecewiseKey;
-                        }
-                        SubUnsubQueue.Enqueue(temp);
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -792,22 +781,20 @@ namespace TCoreQuoteService
 
                 if (_quoteApi != null)
                 {
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    // ExtendGreeks=1 selects IV minute data. PiecewiseKey is appended after
+                    // the ';' separator.
+                    q.ExtParam = "ExtendGreeks=1;";
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        QueueObject temp = default(QueueObject);
-                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                        temp.Symbol = Symbol;
-                        temp.StartTime = StartTime;
-                        temp.EndTime = EndTime;
-                        // ExtendGreeks=1 selects IV minute data. PiecewiseKey is appended after
-                        // the ';' separator.
-                        temp.ExtParam = "ExtendGreeks=1;";
-                        if (!Utility.IsNullOrEmpty(PiecewiseKey))
-                        {
-                            temp.ExtParam += "PiecewiseKey=" + PiecewiseKey;
-                        }
-                        SubUnsubQueue.Enqueue(temp);
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -841,22 +828,20 @@ namespace TCoreQuoteService
 
                 if (_quoteApi != null)
                 {
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    // ExtendGreeks=2 selects put/call-ratio minute data, appended in the same
+                    // way as in SubMinIv.
+                    q.ExtParam = "ExtendGreeks=2;";
+                    if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        QueueObject temp = default(QueueObject);
-                        temp.DataType = (int)ApiParam.EF_GreeksRawData;
-                        temp.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                        temp.Symbol = Symbol;
-                        temp.StartTime = StartTime;
-                        temp.EndTime = EndTime;
-                        // ExtendGreeks=2 selects put/call-ratio minute data, appended in the same
-                        // way as in SubMinIv.
-                        temp.ExtParam = "ExtendGreeks=2;";
-                        if (!Utility.IsNullOrEmpty(PiecewiseKey))
-                        {
-                            temp.ExtParam += "PiecewiseKey=" + PiecewiseKey;
-                        }
-                        SubUnsubQueue.Enqueue(temp);
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)

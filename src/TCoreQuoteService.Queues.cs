@@ -31,9 +31,7 @@ namespace TCoreQuoteService
         /// </summary>
         public static void DequeueSubUnsub(TCoreQuoteService p)
         {
-            QueueObject queueObj = new QueueObject();
-
-            while (SubUnsubQueue.TryDequeue(out queueObj))
+            while (SubUnsubQueue.TryDequeue(out QueueObject queueObj))
             {
                 // dataParam is one shared object reused for every request, so it is cleared first;
                 // otherwise a Symbol, time range, GreeksType or ExtParam from the previous request
@@ -89,19 +87,14 @@ namespace TCoreQuoteService
                         dataParam.SecurityType = 9;
                         dataParam.Symbol = queueObj.Symbol;
 
-                        string greeksType = "";
-
                         if (queueObj.GreeksType == "")
                         {
+                            // 取 Custom App 存的 Last_Greeks_Type
+                            string greeksType = Func.GetAppCommonProperty("GreeksType", "").ToString();
+
                             if (greeksType == "")
                             {
-                                // 取 Custom App 存的 Last_Greeks_Type
-                                greeksType = Func.GetAppCommonProperty("GreeksType", "").ToString();
-
-                                if (greeksType == "")
-                                {
-                                    greeksType = Func.GetAppGlobalPermanentData("GreeksType", "REAL").ToString();
-                                }
+                                greeksType = Func.GetAppGlobalPermanentData("GreeksType", "REAL").ToString();
                             }
 
                             dataParam.GreeksType = greeksType;

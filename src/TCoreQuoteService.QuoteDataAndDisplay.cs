@@ -715,9 +715,7 @@ namespace TCoreQuoteService
                     // under the writer lock.
                     if (TCoreAPI.Util.GetInstrumentInfo(symbolkey).Numerator != null)
                     {
-                        decimal temp;
-                        temp = 0;
-                        decimal.TryParse(TCoreAPI.Util.GetInstrumentInfo(symbolkey).Numerator, out temp);
+                        decimal.TryParse(TCoreAPI.Util.GetInstrumentInfo(symbolkey).Numerator, out decimal temp);
                         // An unparsable value leaves temp at 0, which counts as not fractional.
                         if (temp > 1)
                         {
@@ -726,9 +724,7 @@ namespace TCoreQuoteService
                     }
                     if (TCoreAPI.Util.GetInstrumentInfo(symbolkey).Denominator != null)
                     {
-                        decimal temp;
-                        temp = 0;
-                        decimal.TryParse(TCoreAPI.Util.GetInstrumentInfo(symbolkey).Denominator, out temp);
+                        decimal.TryParse(TCoreAPI.Util.GetInstrumentInfo(symbolkey).Denominator, out decimal temp);
                         if (temp > 1)
                         {
                             flag = true;

@@ -21,19 +21,19 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
 
                     // An empty key adds no ExtParam, which leaves it at the QueueObject default.
                     if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        _qO.ExtParam = "PiecewiseKey=" + PiecewiseKey;
+                        q.ExtParam = "PiecewiseKey=" + PiecewiseKey;
                     }
-                    SubUnsubQueue.Enqueue(_qO);
+                    SubUnsubQueue.Enqueue(q);
                     // The worker is created lazily on the first request made while connected.
                     // Later requests only resume it. While disconnected, the request just stays
                     // queued.
@@ -97,18 +97,18 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=1;";
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=1;";
                     if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        _qO.ExtParam += "PiecewiseKey=" + PiecewiseKey;
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
-                    SubUnsubQueue.Enqueue(_qO);
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -163,18 +163,18 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=2;";
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=2;";
                     if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        _qO.ExtParam += "PiecewiseKey=" + PiecewiseKey;
+                        q.ExtParam += "PiecewiseKey=" + PiecewiseKey;
                     }
-                    SubUnsubQueue.Enqueue(_qO);
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -227,14 +227,14 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=1;";
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=1;";
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -273,14 +273,14 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=2;";
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=2;";
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -320,14 +320,14 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=1;";
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=1;";
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -370,14 +370,14 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRawDataDay;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    _qO.ExtParam = "ExtendGreeks=2;";
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRawDataDay;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    q.ExtParam = "ExtendGreeks=2;";
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -419,13 +419,13 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = 900;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = 900;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -593,13 +593,13 @@ namespace TCoreQuoteService
 
                         if (_quoteApi != null)
                         {
-                            QueueObject _qO = new QueueObject();
-                            _qO.DataType = 900;
-                            _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                            _qO.Symbol = Product;
-                            _qO.StartTime = _sbucache;
-                            _qO.EndTime = _educache;
-                            SubUnsubQueue.Enqueue(_qO);
+                            QueueObject q = new QueueObject();
+                            q.DataType = 900;
+                            q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                            q.Symbol = Product;
+                            q.StartTime = _sbucache;
+                            q.EndTime = _educache;
+                            SubUnsubQueue.Enqueue(q);
                             if (_isConnected)
                             {
                                 if (worker == null)
@@ -647,11 +647,11 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_RealQryData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                    _qO.Symbol = Symbol;
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_RealQryData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -686,11 +686,11 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_RealQryData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_RealQryData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -728,12 +728,12 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRealQryData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                    _qO.Symbol = Symbol;
-                    _qO.GreeksType = GreeksType;
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRealQryData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.GreeksType = GreeksType;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -772,12 +772,12 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_GreeksRealQryData;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Unsub;
-                    _qO.Symbol = Symbol;
-                    _qO.GreeksType = GreeksType;
-                    SubUnsubQueue.Enqueue(_qO);
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_GreeksRealQryData;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Unsub;
+                    q.Symbol = Symbol;
+                    q.GreeksType = GreeksType;
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
@@ -863,17 +863,17 @@ namespace TCoreQuoteService
             {
                 if (_quoteApi != null)
                 {
-                    QueueObject _qO = new QueueObject();
-                    _qO.DataType = (int)ApiParam.EF_SecKLine;
-                    _qO.SubUnsubType = (int)EnumSubUnsubType.Sub;
-                    _qO.Symbol = Symbol;
-                    _qO.StartTime = StartTime;
-                    _qO.EndTime = EndTime;
+                    QueueObject q = new QueueObject();
+                    q.DataType = (int)ApiParam.EF_SecKLine;
+                    q.SubUnsubType = (int)EnumSubUnsubType.Sub;
+                    q.Symbol = Symbol;
+                    q.StartTime = StartTime;
+                    q.EndTime = EndTime;
                     if (!Utility.IsNullOrEmpty(PiecewiseKey))
                     {
-                        _qO.ExtParam = "PiecewiseKey=" + PiecewiseKey;
+                        q.ExtParam = "PiecewiseKey=" + PiecewiseKey;
                     }
-                    SubUnsubQueue.Enqueue(_qO);
+                    SubUnsubQueue.Enqueue(q);
                     if (_isConnected)
                     {
                         if (worker == null)
