@@ -243,11 +243,11 @@ namespace TCoreQuoteService
 
                         // The stored IV is divided by 1e8. For a raw value of 2,500,000,000 the
                         // result is 25.
-                        result_IV = (ivValue == long.MinValue) ? Decimal.Zero : (decimal)ivValue / (new decimal(100000000));
+                        result_IV = (ivValue == long.MinValue) ? Decimal.Zero : (decimal)ivValue / 100000000m;
                         // The display string uses a divisor of 1e10 and then multiplies by 100,
                         // which gives the same scale as IV. For a raw value of 2,500,000,000 with
                         // frac_IV = 2, the string is "25.00". A missing value shows as "-".
-                        result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / (new decimal(10000000000)) * 100, frac_IV));
+                        result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / 10000000000m * 100, frac_IV));
 
 
                         VolData tmp = new VolData();
@@ -419,7 +419,7 @@ namespace TCoreQuoteService
 
                         result_IV = result_CallD = result_PutD = Decimal.Zero;
 
-                        result_IV = (IvValue == long.MinValue) ? Decimal.Zero : (decimal)IvValue / (new decimal(100000000));
+                        result_IV = (IvValue == long.MinValue) ? Decimal.Zero : (decimal)IvValue / 100000000m;
 
                         // The D values are divided by the raw IV, so they are computed only when
                         // IV is present and nonzero. Otherwise they stay 0.
@@ -427,15 +427,15 @@ namespace TCoreQuoteService
                         {
                             // The decimal built from (-1, -1, -1, true, 0) is decimal.MinValue. It
                             // marks a missing D value, while the string below shows "-".
-                            result_CallD = (CallDValue == long.MinValue) ? new decimal(-1, -1, -1, true, 0) : (decimal)CallDValue / (decimal)IvValue;
-                            result_PutD = (PutDValue == long.MinValue) ? new decimal(-1, -1, -1, true, 0) : (decimal)PutDValue / (decimal)IvValue;
+                            result_CallD = (CallDValue == long.MinValue) ? decimal.MinValue : (decimal)CallDValue / (decimal)IvValue;
+                            result_PutD = (PutDValue == long.MinValue) ? decimal.MinValue : (decimal)PutDValue / (decimal)IvValue;
                         }
 
-                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / 10000000000m * 100, frac_IV));
                         // The D display strings use the same 1e10 then times 100 scaling as IV,
                         // and they do not depend on whether IV is present.
-                        string result_CallDString = (CallDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)CallDValue / (new decimal(10000000000)) * 100, frac_IV));
-                        string result_PutDString = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_CallDString = (CallDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)CallDValue / 10000000000m * 100, frac_IV));
+                        string result_PutDString = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / 10000000000m * 100, frac_IV));
 
 
                         VolData tmp = new VolData();
@@ -520,8 +520,8 @@ namespace TCoreQuoteService
                         decimal result_IV;
                         string result_IV_String;
 
-                        result_IV = (ivValue == long.MinValue) ? Decimal.Zero : (decimal)ivValue / (new decimal(100000000));
-                        result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / (new decimal(10000000000)) * 100, frac_IV));
+                        result_IV = (ivValue == long.MinValue) ? Decimal.Zero : (decimal)ivValue / 100000000m;
+                        result_IV_String = (ivValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ivValue / 10000000000m * 100, frac_IV));
 
 
                         VolData tmp = new VolData();
@@ -693,9 +693,9 @@ namespace TCoreQuoteService
                         var CallDValue = item.GetItemValue("Calld");
                         var PutDValue = item.GetItemValue("Putd");
 
-                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / (new decimal(10000000000)) * 100, frac_IV));
-                        string result_CallD_String = (CallDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)CallDValue / (new decimal(10000000000)) * 100, frac_IV));
-                        string result_PutD_String = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / 10000000000m * 100, frac_IV));
+                        string result_CallD_String = (CallDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)CallDValue / 10000000000m * 100, frac_IV));
+                        string result_PutD_String = (PutDValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)PutDValue / 10000000000m * 100, frac_IV));
 
                         result = new SecGreeksData();
 
@@ -779,7 +779,7 @@ namespace TCoreQuoteService
 
                         var IvValue = item.GetItemValue("Volatility");
 
-                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_IV_String = (IvValue == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)IvValue / 10000000000m * 100, frac_IV));
 
                         result = new SecGreeksData();
 
@@ -862,22 +862,22 @@ namespace TCoreQuoteService
                         string result_PreImpVol;
 
                         //=備兌波動率=    
-                        result_PreImpVol = (value_PreImpVol == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_PreImpVol / (new decimal(10000000000)) * 100, frac_IV));
+                        result_PreImpVol = (value_PreImpVol == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_PreImpVol / 10000000000m * 100, frac_IV));
                         //=30日波動率預測=
-                        string result_Volatility = (value_Volatility == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_Volatility / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_Volatility = (value_Volatility == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_Volatility / 10000000000m * 100, frac_IV));
                         //=買權D值=
-                        string result_CallD_String = (value_CallD == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CallD / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_CallD_String = (value_CallD == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CallD / 10000000000m * 100, frac_IV));
                         //=賣權D值=
-                        string result_PutD_String = (value_PutD == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_PutD / (new decimal(10000000000)) * 100, frac_IV));
+                        string result_PutD_String = (value_PutD == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_PutD / 10000000000m * 100, frac_IV));
 
                         // CPIV and the four TV values are divided by 1e10 with no times 100. For a
                         // raw value of 5,000,000,000 with frac_IV = 2, the string is "0.50".
-                        result_CPVIV = (value_CPIV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CPIV / (new decimal(10000000000)) * 1, frac_IV));
+                        result_CPVIV = (value_CPIV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CPIV / 10000000000m * 1, frac_IV));
 
-                        string result_TV = (TV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)TV / (new decimal(10000000000)) * 1, frac_IV));
-                        string result_YTV = (YTV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)YTV / (new decimal(10000000000)) * 1, frac_IV));
-                        string result_ATV = (ATV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ATV / (new decimal(10000000000)) * 1, frac_IV));
-                        string result_YATV = (YATV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)YATV / (new decimal(10000000000)) * 1, frac_IV));
+                        string result_TV = (TV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)TV / 10000000000m * 1, frac_IV));
+                        string result_YTV = (YTV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)YTV / 10000000000m * 1, frac_IV));
+                        string result_ATV = (ATV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)ATV / 10000000000m * 1, frac_IV));
+                        string result_YATV = (YATV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)YATV / 10000000000m * 1, frac_IV));
 
 
                         tmp_HistoryTickData.Volatility = value_Volatility;
