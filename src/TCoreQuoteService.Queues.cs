@@ -29,7 +29,7 @@ namespace TCoreQuoteService
         /// dataParam for each, and either calls the quote API or, for history requests under login
         /// type 9, feeds the history work set.
         /// </summary>
-        public static void DequeueSubUnsub(TCoreQuoteService p)
+        public static void DequeueSubUnsub(TCoreQuoteService service)
         {
             while (SubUnsubQueue.TryDequeue(out QueueObject queueObj))
             {
@@ -242,24 +242,24 @@ namespace TCoreQuoteService
                         {// 如果是即時行情且成功退訂，則刪除該商品的暫存資料：_dctQuoteData、_dctGreeksData
                             if (queueObj.DataType == (int)ApiParam.EF_RealQryData)
                             {
-                                lock (p._dctQuoteData)
+                                lock (service._dctQuoteData)
                                 {
-                                    if (p._dctQuoteData.ContainsKey((queueObj.Symbol)))
+                                    if (service._dctQuoteData.ContainsKey(queueObj.Symbol))
                                     {
-                                        p._dctQuoteData.Remove(queueObj.Symbol);
+                                        service._dctQuoteData.Remove(queueObj.Symbol);
                                     }
                                 }
                             }
                             else if (queueObj.DataType == (int)ApiParam.EF_GreeksRealQryData)
                             {
-                                lock (p._dctGreeksData)
+                                lock (service._dctGreeksData)
                                 {
                                     // The Greeks cache key is "symbol,greeksType". For example,
                                     // "TC.O.X,REAL" must match how entries are added, or the stale
                                     // entry will survive the unsubscribe.
-                                    if (p._dctGreeksData.ContainsKey((queueObj.Symbol + "," + dataParam.GreeksType)))
+                                    if (service._dctGreeksData.ContainsKey(queueObj.Symbol + "," + dataParam.GreeksType))
                                     {
-                                        p._dctGreeksData.Remove(queueObj.Symbol + "," + dataParam.GreeksType);
+                                        service._dctGreeksData.Remove(queueObj.Symbol + "," + dataParam.GreeksType);
                                     }
                                 }
                             }
@@ -288,7 +288,7 @@ namespace TCoreQuoteService
                                     MatchListWorkSetDataContext myCtx = new MatchListWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
                             case (int)ApiParam.EF_PKline:
@@ -302,7 +302,7 @@ namespace TCoreQuoteService
                                     PriceListWorkSetDataContext myCtx = new PriceListWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
                             case (int)ApiParam.EF_MinK:
@@ -322,7 +322,7 @@ namespace TCoreQuoteService
                                     MinKWorkSetDataContext myCtx = new MinKWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
                             case (int)ApiParam.EF_DayK:
@@ -336,7 +336,7 @@ namespace TCoreQuoteService
                                     DayKWorkSetDataContext myCtx = new DayKWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
 
@@ -356,7 +356,7 @@ namespace TCoreQuoteService
                                     SecWorkSetDataContext myCtx = new SecWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
 
@@ -392,7 +392,7 @@ namespace TCoreQuoteService
                                     VolWorkSetDataContext myCtx = new VolWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
 
@@ -407,7 +407,7 @@ namespace TCoreQuoteService
                                     VolTWorkSetDataContext myCtx = new VolTWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
 
@@ -438,7 +438,7 @@ namespace TCoreQuoteService
                                     DayVolWorkSetDataContext myCtx = new DayVolWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
 
@@ -469,7 +469,7 @@ namespace TCoreQuoteService
                                     SecGreeksWorkSetDataContext myCtx = new SecGreeksWorkSetDataContext
                                     { Key = eventArgs.Symbol, Value = eventArgs };
 
-                                    p._quoteHistoryWorkSet.Feed(myCtx);
+                                    service._quoteHistoryWorkSet.Feed(myCtx);
                                 }
                                 break;
                         }
@@ -486,7 +486,7 @@ namespace TCoreQuoteService
         /// Takes a snapshot of the coalesced quote and Greeks updates under their locks, raises the
         /// events outside the locks in arrival order, and paces each call to about 150 ms.
         /// </summary>
-        public static void DoQuoteUpdate(TCoreQuoteService p)
+        public static void DoQuoteUpdate(TCoreQuoteService service)
         {
             // These per-pass working collections are reused across calls, so they are emptied
             // before the snapshot is filled.
@@ -535,11 +535,11 @@ namespace TCoreQuoteService
                 switch (symbolType)
                 {
                     case (int)TCQuoteAPIEx.QuerySymbolType.Stock:
-                        data = p.GetStockQuote((QuoteDataStock)obj, symbolType);
+                        data = service.GetStockQuote((QuoteDataStock)obj, symbolType);
                         break;
 
                     case (int)TCQuoteAPIEx.QuerySymbolType.Futures:
-                        data = p.GetFuturesQuote((QuoteDataFuture)obj, symbolType);
+                        data = service.GetFuturesQuote((QuoteDataFuture)obj, symbolType);
                         break;
 
                     case (int)TCQuoteAPIEx.QuerySymbolType.BlockUpdate:
@@ -547,9 +547,9 @@ namespace TCoreQuoteService
                         break;
                 }
 
-                if (data != null && p.OnQuoteData != null)
+                if (data != null && service.OnQuoteData != null)
                 {
-                    p.OnQuoteData.Invoke(data.Symbol, data);
+                    service.OnQuoteData.Invoke(data.Symbol, data);
                 }
 
                 sleepCount++;
@@ -583,9 +583,9 @@ namespace TCoreQuoteService
 
                 GreeksData grk = (GreeksData)grkObjU[grkSymbol];
 
-                if (p.OnGreeksData != null)
+                if (service.OnGreeksData != null)
                 {
-                    p.OnGreeksData.Invoke(grk.Symbol, grk);
+                    service.OnGreeksData.Invoke(grk.Symbol, grk);
                 }
             
                 // sleepCount continues from the quote loop, so the 100-event pacing covers quotes
