@@ -228,11 +228,11 @@ namespace TCoreQuoteService
                 {
                     if (dict_dayIv.ContainsKey(key))
                     {
-                        var tmpMinIv = dict_dayIv[key];
+                        var tmpDayIv = dict_dayIv[key];
 
                         var item = GetTechanicalAnalysisItem();
 
-                        tmpMinIv.GetItem(Index, item);
+                        tmpDayIv.GetItem(Index, item);
 
                         // long.MinValue is the sentinel for "no value". It is checked before any
                         // scaling so that it never takes part in the arithmetic.
@@ -251,8 +251,8 @@ namespace TCoreQuoteService
 
 
                         VolData tmp = new VolData();
-                        tmp.CloseString = this.TCoreConvertToDisplay(tmpMinIv.Symbol, item.Close);
-                        tmp.Symbol = tmpMinIv.Symbol;
+                        tmp.CloseString = this.TCoreConvertToDisplay(tmpDayIv.Symbol, item.Close);
+                        tmp.Symbol = tmpDayIv.Symbol;
                         tmp.Close = item.Close;
                         tmp.Date = item.Date;
                         tmp.Time = item.Time;
@@ -261,7 +261,7 @@ namespace TCoreQuoteService
                         tmp.IV = result_IV;
                         tmp.IVString = result_IV_String;
 
-                        if (Index == tmpMinIv.ItemCount - 1)
+                        if (Index == tmpDayIv.ItemCount - 1)
                         {
                             tmp.IsLast = true;
                         }
@@ -298,11 +298,11 @@ namespace TCoreQuoteService
                 {
                     if (dict_dayPCRatio.ContainsKey(key))
                     {
-                        var tmpMinPCRatio = dict_dayPCRatio[key];
+                        var tmpDayPCRatio = dict_dayPCRatio[key];
 
                         var item = GetTechanicalAnalysisItem();
 
-                        tmpMinPCRatio.GetItem(Index, item);
+                        tmpDayPCRatio.GetItem(Index, item);
                         var callVol = item.GetOptValue("CallVol");
                         var putVol = item.GetOptValue("PutVol");
 
@@ -346,8 +346,8 @@ namespace TCoreQuoteService
 
 
                         VolData tmp = new VolData();
-                        tmp.CloseString = this.TCoreConvertToDisplay(tmpMinPCRatio.Symbol, item.Close);
-                        tmp.Symbol = tmpMinPCRatio.Symbol;
+                        tmp.CloseString = this.TCoreConvertToDisplay(tmpDayPCRatio.Symbol, item.Close);
+                        tmp.Symbol = tmpDayPCRatio.Symbol;
                         tmp.Close = item.Close;
                         tmp.Date = item.Date;
                         tmp.Time = item.Time;
@@ -360,7 +360,7 @@ namespace TCoreQuoteService
                         tmp.PCVolRatio = result_PCVolRatio;
                         tmp.PCOIRatio = result_PCOIRatio;
 
-                        if (Index == tmpMinPCRatio.ItemCount - 1)
+                        if (Index == tmpDayPCRatio.ItemCount - 1)
                         {
                             tmp.IsLast = true;
                         }
