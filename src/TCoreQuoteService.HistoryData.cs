@@ -425,8 +425,8 @@ namespace TCoreQuoteService
                         // IV is present and nonzero. Otherwise they stay 0.
                         if (result_IV != Decimal.Zero)
                         {
-                            // The decimal built from (-1, -1, -1, true, 0) is decimal.MinValue. It
-                            // marks a missing D value, while the string below shows "-".
+                            // decimal.MinValue marks a missing D value, while the string below
+                            // shows "-".
                             result_CallD = (CallDValue == long.MinValue) ? decimal.MinValue : (decimal)CallDValue / (decimal)IvValue;
                             result_PutD = (PutDValue == long.MinValue) ? decimal.MinValue : (decimal)PutDValue / (decimal)IvValue;
                         }
@@ -454,18 +454,18 @@ namespace TCoreQuoteService
                         tmp.IVString = result_IV_String;
 
                         //計算 C/P Skew
-                        long _skew;
-                        string _skewString;
+                        long skew;
+                        string skewString;
 
                         // The call and put skew share the out variables. Each result is copied
                         // into tmp before the next call overwrites them.
-                        this.CPIVToCPSkew(CallDValue, IvValue, out _skewString, out _skew);
-                        tmp.CSkew = _skew;
-                        tmp.CSkewString = _skewString;
+                        this.CPIVToCPSkew(CallDValue, IvValue, out skewString, out skew);
+                        tmp.CSkew = skew;
+                        tmp.CSkewString = skewString;
 
-                        this.CPIVToCPSkew(PutDValue, IvValue, out _skewString, out _skew);
-                        tmp.PSkew = _skew;
-                        tmp.PSkewString = _skewString;
+                        this.CPIVToCPSkew(PutDValue, IvValue, out skewString, out skew);
+                        tmp.PSkew = skew;
+                        tmp.PSkewString = skewString;
 
                         if (Index == tmpMinGreeks.ItemCount - 1)
                         {
@@ -716,16 +716,16 @@ namespace TCoreQuoteService
                         result.VolatilityString = result_IV_String;
 
                         //計算 C/P Skew
-                        long _skew;
-                        string _skewString;
+                        long skew;
+                        string skewString;
 
-                        this.CPIVToCPSkew(CallDValue, IvValue, out _skewString, out _skew);
-                        result.CSkew = _skew;
-                        result.CSkewString = _skewString;
+                        this.CPIVToCPSkew(CallDValue, IvValue, out skewString, out skew);
+                        result.CSkew = skew;
+                        result.CSkewString = skewString;
 
-                        this.CPIVToCPSkew(PutDValue, IvValue, out _skewString, out _skew);
-                        result.PSkew = _skew;
-                        result.PSkewString = _skewString;
+                        this.CPIVToCPSkew(PutDValue, IvValue, out skewString, out skew);
+                        result.PSkew = skew;
+                        result.PSkewString = skewString;
 
                         if (Index == tmpSecGreeks.ItemCount - 1)
                         {
@@ -858,7 +858,7 @@ namespace TCoreQuoteService
                         long YATV = item.GetItemValue("YATV");
 
 
-                        string result_CPVIV;
+                        string result_CPIV;
                         string result_PreImpVol;
 
                         //=備兌波動率=    
@@ -872,7 +872,7 @@ namespace TCoreQuoteService
 
                         // CPIV and the four TV values are divided by 1e10 with no times 100. For a
                         // raw value of 5,000,000,000 with frac_IV = 2, the string is "0.50".
-                        result_CPVIV = (value_CPIV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CPIV / 10000000000m * 1, frac_IV));
+                        result_CPIV = (value_CPIV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)value_CPIV / 10000000000m * 1, frac_IV));
 
                         string result_TV = (TV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)TV / 10000000000m * 1, frac_IV));
                         string result_YTV = (YTV == long.MinValue) ? "-" : string.Format("{0:F" + frac_IV.ToString() + "}", Math.Round((decimal)YTV / 10000000000m * 1, frac_IV));
@@ -896,7 +896,7 @@ namespace TCoreQuoteService
                         tmp_HistoryTickData.TradingPriceString = result_Close;
 
                         tmp_HistoryTickData.CPIV = value_CPIV;
-                        tmp_HistoryTickData.CPIVString = result_CPVIV;
+                        tmp_HistoryTickData.CPIVString = result_CPIV;
 
                         tmp_HistoryTickData.ATV = ATV;
                         tmp_HistoryTickData.TV = TV;

@@ -164,21 +164,21 @@ namespace TCoreQuoteService
 
                 // Only the prefixes TC.S, TC.F and TC.O are recognised. Any other symbol keeps
                 // default(SymbolType).
-                SymbolType _type = default(SymbolType);
+                SymbolType symbolType = default(SymbolType);
                 if (strSymbol.StartsWith("TC.S"))
                 {
-                    _type = SymbolType.Stock;
+                    symbolType = SymbolType.Stock;
                 }
                 else if (strSymbol.StartsWith("TC.F"))
                 {
-                    _type = SymbolType.Futures;
+                    symbolType = SymbolType.Futures;
                 }
                 else if (strSymbol.StartsWith("TC.O"))
                 {
-                    _type = SymbolType.Option;
+                    symbolType = SymbolType.Option;
                 }
 
-                var quoteData = new QuoteData(strSymbol, _type);
+                var quoteData = new QuoteData(strSymbol, symbolType);
                     quoteData.Symbol = strSymbol;
 
 

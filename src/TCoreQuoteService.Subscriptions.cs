@@ -485,50 +485,50 @@ namespace TCoreQuoteService
                 // Dividing by 100 drops the last two digits to recover the yyyyMMdd date, e.g.
                 // 2024010512 / 100 = 20240105. Any value that isn't then 8 digits long is rejected
                 // by the next check.
-                string _sbuCache = StartTime / 100 + "";
-                string _eduCache = EndTime / 100 + "";
+                string startDate = StartTime / 100 + "";
+                string endDate = EndTime / 100 + "";
 
                 // Both bounds must reduce to 8 digits, or the whole call is ignored without a log
                 // entry. A 9-digit input, for example, fails here.
-                if (_sbuCache.Length != 8 || _eduCache.Length != 8)
+                if (startDate.Length != 8 || endDate.Length != 8)
                 {
                     return;
                 }
 
                 // The date is rebuilt as "yyyy/MM/dd" and parsed with the current culture. An
                 // impossible date such as month 13 throws, and the catch below logs it.
-                DateTime _sdtCache = DateTime.Parse(String.Format("{0}/{1}/{2}",
-                        _sbuCache.Substring(0, 4), _sbuCache.Substring(4, 2), _sbuCache.Substring(6, 2)));
+                DateTime startDay = DateTime.Parse(String.Format("{0}/{1}/{2}",
+                        startDate.Substring(0, 4), startDate.Substring(4, 2), startDate.Substring(6, 2)));
 
-                DateTime _edtCache = DateTime.Parse(String.Format("{0}/{1}/{2}",
-                        _eduCache.Substring(0, 4), _eduCache.Substring(4, 2), _eduCache.Substring(6, 2)));
+                DateTime endDay = DateTime.Parse(String.Format("{0}/{1}/{2}",
+                        endDate.Substring(0, 4), endDate.Substring(4, 2), endDate.Substring(6, 2)));
 
-                string _datCache = null;
-                bool _isExistQuoteCache = false;
-                bool _isExistGreeksCache = false;
+                string date = null;
+                bool isQuoteCached = false;
+                bool isGreeksCached = false;
 
-                DateTime _dtCache = _sdtCache;
+                DateTime day = startDay;
 
                 // The range is inclusive of the end day. If the start date is after the end date,
                 // the loop never runs and nothing is replayed or requested.
-                while (_edtCache.Subtract(_dtCache).Days >= 0)
+                while (endDay.Subtract(day).Days >= 0)
                 {
-                    _datCache = _dtCache.ToString("yyyyMMdd");
+                    date = day.ToString("yyyyMMdd");
                     // Both flags are reset for each day, so a cache hit on one day never
                     // suppresses the request for another.
-                    _isExistQuoteCache = false;
-                    _isExistGreeksCache = false;
+                    isQuoteCached = false;
+                    isGreeksCached = false;
 
-                    if (dict_date_symbol_snap_quote.ContainsKey(Product + "," + _datCache))
+                    if (dict_date_symbol_snap_quote.ContainsKey(Product + "," + date))
                     {
                         // Each cached quote for this product and day goes to the work set tagged
                         // with its date. It is only fed while OnSnapshotQuoteData has a
                         // subscriber. The cache-hit flag is set either way, so with no subscriber
                         // the day counts as cached but nothing is replayed.
-                        foreach (string _key in dict_date_symbol_snap_quote[Product + "," + _datCache].Keys)
+                        foreach (string key in dict_date_symbol_snap_quote[Product + "," + date].Keys)
                         {
-                            QuoteData _quote = dict_date_symbol_snap_quote[Product + "," + _datCache][_key];
-                            _isExistQuoteCache = true;
+                            QuoteData quote = dict_date_symbol_snap_quote[Product + "," + date][key];
+                            isQuoteCached = true;
                             if (OnSnapshotQuoteData != null)
                             {
                                 // A null work set is logged per key and skipped. It does not abort
@@ -536,14 +536,14 @@ namespace TCoreQuoteService
                                 if (_quoteWorkSet == null)
                                 {
                                     _logManager.Warn(String.Format("[{0}] TCoreQuoteService QuoteAPI_OnQuoteData[{1}] fail, _quoteWorkSet is null",
-                                            _shortID, _key));
+                                            _shortID, key));
                                 }
                                 else
                                 {
                                     var dataContext = new SnapshotQuoteWorkSetDataContext()
                                     {
-                                        Key = _key,
-                                        Value = Tuple.Create<string, QuoteData>(_datCache, _quote)
+                                        Key = key,
+                                        Value = Tuple.Create<string, QuoteData>(date, quote)
                                     };
 
                                     _quoteWorkSet.Feed(dataContext);
@@ -552,27 +552,27 @@ namespace TCoreQuoteService
                         }
                     }
 
-                    if (dict_date_symbol_snap_greeks.ContainsKey(Product + "," + _datCache))
+                    if (dict_date_symbol_snap_greeks.ContainsKey(Product + "," + date))
                     {
                         // Greeks are replayed the same way, gated on OnSnapshotGreeksData. The
                         // null work set shares the quote path's log text.
-                        foreach (string _key in dict_date_symbol_snap_greeks[Product + "," + _datCache].Keys)
+                        foreach (string key in dict_date_symbol_snap_greeks[Product + "," + date].Keys)
                         {
-                            GreeksData _greek = dict_date_symbol_snap_greeks[Product + "," + _datCache][_key];
-                            _isExistGreeksCache = true;
+                            GreeksData greeks = dict_date_symbol_snap_greeks[Product + "," + date][key];
+                            isGreeksCached = true;
                             if (OnSnapshotGreeksData != null)
                             {
                                 if (_quoteWorkSet == null)
                                 {
                                     _logManager.Warn(String.Format("[{0}] TCoreQuoteService QuoteAPI_OnQuoteData[{1}] fail, _quoteWorkSet is null",
-                                            _shortID, _key));
+                                            _shortID, key));
                                 }
                                 else
                                 {
                                     var dataContext = new SnapshotGreeksWorkSetDataContext()
                                     {
-                                        Key = _key,
-                                        Value = Tuple.Create<string, GreeksData>(_datCache, _greek)
+                                        Key = key,
+                                        Value = Tuple.Create<string, GreeksData>(date, greeks)
                                     };
 
                                     _quoteWorkSet.Feed(dataContext);
@@ -584,12 +584,12 @@ namespace TCoreQuoteService
                     // A day is requested if either cache is empty, even when the other was just
                     // replayed. Listeners can therefore get cached data and then a fresh server
                     // reply for the same day.
-                    if (!_isExistQuoteCache || !_isExistGreeksCache)
+                    if (!isQuoteCached || !isGreeksCached)
                     {
                         // Start and end are the same value, the day at hour 00 (e.g. 2024010500),
                         // so each request covers exactly one day.
-                        int _sbucache = int.Parse(_dtCache.ToString("yyyyMMdd")) * 100;
-                        int _educache = int.Parse(_dtCache.ToString("yyyyMMdd")) * 100;
+                        int requestStart = int.Parse(day.ToString("yyyyMMdd")) * 100;
+                        int requestEnd = int.Parse(day.ToString("yyyyMMdd")) * 100;
 
                         if (_quoteApi != null)
                         {
@@ -597,8 +597,8 @@ namespace TCoreQuoteService
                             q.DataType = 900;
                             q.SubUnsubType = (int)EnumSubUnsubType.Sub;
                             q.Symbol = Product;
-                            q.StartTime = _sbucache;
-                            q.EndTime = _educache;
+                            q.StartTime = requestStart;
+                            q.EndTime = requestEnd;
                             SubUnsubQueue.Enqueue(q);
                             if (_isConnected)
                             {
@@ -614,12 +614,12 @@ namespace TCoreQuoteService
                             }
 
                             _logManager.Info(string.Format("[{0}] TCoreQuoteService SubSnapshot[{1}][{2}][{3}]",
-                                  _shortID, Product, _sbucache, _educache));
+                                  _shortID, Product, requestStart, requestEnd));
                         }
                         else
                         {
                             _logManager.Info(string.Format("[{0}] TCoreQuoteService SubSnapshot[{1}][{2}][{3}] fail, QuoteAPI is null",
-                                   _shortID, Product, _sbucache, _educache));
+                                   _shortID, Product, requestStart, requestEnd));
                             // Without a quote API, the first uncached day ends the whole call. Any
                             // remaining days in the range are neither replayed nor requested.
                             return;
@@ -628,7 +628,7 @@ namespace TCoreQuoteService
 
                     // The date only advances on paths that don't return, so the loop always ends
                     // once the end date is passed.
-                    _dtCache = _dtCache.AddDays(1);
+                    day = day.AddDays(1);
                 }
             }
             catch (Exception ex)
@@ -816,36 +816,36 @@ namespace TCoreQuoteService
         {
             // 700 is also DataType for one-second bars in Sub1Sec, and here it stands for clearing
             // all history types.
-            int _timeFlag = 700;
+            int timeFlag = 700;
 
             switch (enumType)
             {
                 case HistoryType.All:
-                    _timeFlag = 700;
+                    timeFlag = 700;
                     break;
                 case HistoryType.Minute1:
-                    _timeFlag = 20;
+                    timeFlag = 20;
                     break;
                 case HistoryType.Day1:
-                    _timeFlag = 2;
+                    timeFlag = 2;
                     break;
                 case HistoryType.Month1:
-                    _timeFlag = 4;
+                    timeFlag = 4;
                     break;
                 case HistoryType.OptionMinute1:
-                    _timeFlag = 5;
+                    timeFlag = 5;
                     break;
                 case HistoryType.OptionSettlement1:
-                    _timeFlag = 9;
+                    timeFlag = 9;
                     break;
             }
 
-            _logManager.Info($"RemoveHistoryCache({enumType}, {strSymbol}) {_timeFlag}");
+            _logManager.Info($"RemoveHistoryCache({enumType}, {strSymbol}) {timeFlag}");
 
-            object _result = null;
+            object result = null;
             // Unlike the other methods, this one has no null check or try/catch. A null _quoteApi,
             // or an exception from the publish, reaches the caller.
-            _quoteApi.TopicPublish("REMOVEHISTORYCACHE", _timeFlag, strSymbol, ref _result);
+            _quoteApi.TopicPublish("REMOVEHISTORYCACHE", timeFlag, strSymbol, ref result);
 
             // The calling thread blocks for 100 ms after publishing, before returning.
             Thread.Sleep(100);
