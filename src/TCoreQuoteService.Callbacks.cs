@@ -214,11 +214,11 @@ namespace TCoreQuoteService
 
         protected void Connect(TCQuoteAPIEx quoteApi)
         {
-            int result = TCoreAPI.Quote.Connect(_quoteApi, _connectType_);
+            int result = TCoreAPI.Quote.Connect(quoteApi, _connectType_);
             _logManager.Info(string.Format("[{0}] TCoreQuoteService Connect result[{1}]", _shortID, result));
             // The subscription level is set right after the connect call, whatever result that
             // call returned.
-            _quoteApi.SetSubscriptionLevel(1);
+            quoteApi.SetSubscriptionLevel(1);
         }
 
         
