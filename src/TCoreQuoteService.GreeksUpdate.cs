@@ -20,10 +20,10 @@ namespace TCoreQuoteService
             // is "", so nothing is added and nothing is updated.
             foreach (string szFieldData in strModified.Split(';'))
             {
-                string[] FieldDataInt = szFieldData.Split(':');
-                if (FieldDataInt[0] == "T")
+                string[] fieldParts = szFieldData.Split(':');
+                if (fieldParts[0] == "T")
                 {
-                    modifiedList.Add(FieldDataInt[1]);
+                    modifiedList.Add(fieldParts[1]);
                 }
             }
             return modifiedList;
